@@ -1,0 +1,50 @@
+using Jallador.Runtime;
+using System;
+using Controls = System.Windows.Controls;
+using WEControls = System.Windows.Forms;
+
+namespace Jallador.Control
+{
+    [RegisterTypeInfo]
+    public class KeyboardWinFormsBinder : IStateBinder
+    {
+        private Keyboard m_keyboard;
+        private object m_control;
+
+        public KeyboardWinFormsBinder()
+        { }
+
+        public KeyboardWinFormsBinder(Keyboard keyboard, WEControls.Control controlledBy)
+        {
+            m_keyboard = keyboard;
+            m_control = controlledBy;
+            controlledBy.KeyDown += 
+                (sender, e) => m_keyboard.SignalKeyDown(e.KeyData);
+            controlledBy.KeyUp +=
+                (sender, e) => m_keyboard.SignalKeyUp(e.KeyData);
+            controlledBy.KeyPress +=
+                (sender, e) => m_keyboard.SignalKeyPress(e.KeyChar);
+        }
+
+        public KeyboardWinFormsBinder(Keyboard keyboard, Controls.Control controlledBy)
+        {
+            m_keyboard = keyboard;
+            m_control = controlledBy;
+            controlledBy.KeyDown += 
+                (sender, e) => m_keyboard.SignalKeyDown((WEControls.Keys)System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.Key));
+            controlledBy.KeyUp +=
+                (sender, e) => m_keyboard.SignalKeyUp((WEControls.Keys)System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.Key));
+            controlledBy.KeyUp +=
+                (sender, e) => m_keyboard.SignalKeyPress(Convert.ToChar(System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.Key)));
+        }
+
+        public IState State
+        {
+            get { return m_keyboard; }
+        }
+
+        public void TransferStateOut()
+        {
+        }
+    }
+}

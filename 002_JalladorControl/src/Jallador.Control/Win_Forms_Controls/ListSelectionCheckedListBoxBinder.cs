@@ -1,0 +1,69 @@
+using System;
+using Jallador.Runtime;
+using System.Windows.Forms;
+
+
+namespace Jallador.Control
+{
+    public class ListSelectionCheckedListBoxBinder<T> : IUserInterfaceStateBinder
+        where T : IEquatable<T>
+    {
+
+        ListSelection<T> m_listSelection;
+        CheckedListBox m_checkedListBox;
+        int m_currentGeneration = -1;
+
+        public ListSelectionCheckedListBoxBinder()
+        {
+        }
+
+        public void Init(ListSelection<T> listSelection,
+                CheckedListBox listBox)
+        {
+            m_listSelection = listSelection;
+            m_checkedListBox = listBox;
+            m_checkedListBox.ItemCheck +=
+                new ItemCheckEventHandler(OnItemCheckChanged);
+        }
+
+        public void Init(IState state,
+                    object uiElement)
+        {
+            Init((ListSelection<T>)state, (CheckedListBox)uiElement);
+        }
+
+        public void Init(IState state,
+                    object form, string checkedListBoxGetter)
+        {
+            var checkedListBox = form.GetType().
+                GetProperty(checkedListBoxGetter).
+                GetValue(form, null) as CheckedListBox;
+            if (checkedListBox == null)
+            {
+                throw new ArgumentException("Could not get CheckedListBox");
+            }
+            this.Init((ListSelection<T>)state, checkedListBox);
+        }
+
+        void OnItemCheckChanged(object sender, ItemCheckEventArgs e)
+        {
+            if (m_listSelection.MultiSelection)
+            {
+                m_listSelection.SelectedItems.Clear();
+                foreach (T o in m_checkedListBox.CheckedItems)
+                {
+                    m_listSelection.SelectedItems.Add(o);
+                }
+            }
+            else
+            {
+                m_listSelection.SelectedItem = (T)m_checkedListBox.Items[e.Index];
+            }
+        }
+
+        public IState State
+        {
+            get { return m_listSelection; }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Jallador.Control
+{
+	public interface IState
+	{
+		void ResetAccumulatedState();
+		object Obj { get; set; }
+	}
+}

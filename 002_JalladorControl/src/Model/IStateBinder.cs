@@ -1,0 +1,8 @@
+namespace Jallador.Control
+{
+	public interface IStateBinder
+	{
+		IState State { get; }
+		void TransferStateOut();
+	}
+}

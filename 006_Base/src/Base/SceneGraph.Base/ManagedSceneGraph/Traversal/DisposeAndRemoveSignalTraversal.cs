@@ -1,0 +1,7 @@
+namespace Jallador.SceneGraph
+{
+    public interface ISetDisposeAndRemoveSignal
+    {
+        bool SetDisposeAndRemoveSignal(DisposeAndRemoveSignalTraversal t);
+    }
+}

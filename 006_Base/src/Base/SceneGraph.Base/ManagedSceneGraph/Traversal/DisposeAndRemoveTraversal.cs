@@ -1,0 +1,7 @@
+namespace Jallador.SceneGraph
+{
+    public interface IDisposeAndRemove
+    {
+        bool DisposeAndRemove(DisposeAndRemoveTraversal t);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Jallador.SceneGraph
+{
+    public interface IDisposeResources
+    {
+        bool DisposeResources(DisposeResourcesTraversal t);
+    }
+}

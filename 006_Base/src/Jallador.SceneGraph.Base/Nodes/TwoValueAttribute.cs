@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using Jallador.Algodat;
+using Jallador.Runtime;
+
+namespace Jallador.SceneGraph
+{
+    [Obsolete]
+    public class TwoValueAttribute<TValue0, TValue1> : AbstractAttribute, ITraversable, IFieldCodeable
+    {
+        public IAttributeValue<TValue0> AttributeValue0;
+        public IAttributeValue<TValue1> AttributeValue1;
+
+
+        public TwoValueAttribute() { }
+
+        public TwoValueAttribute(IAttributeValue<TValue0> attributeValue0, IAttributeValue<TValue1> attributeValue1, ISg sceneGraph)
+            : base(sceneGraph)
+        {
+            AttributeValue0 = attributeValue0;
+            AttributeValue1 = attributeValue1;
+        }
+
+
+        #region ITraversable Members
+
+        public new TResult Traverse<TInterface, TTraversal, TResult>(
+            TTraversal traversal, 
+            Func<TInterface, TTraversal, TResult> fun
+        )
+            where TInterface : class
+            where TTraversal : GenericTraversal<TInterface, TTraversal, TResult>
+        {
+            TValue0 a0 = AttributeValue0.Push(traversal);
+            TValue1 a1 = AttributeValue1.Push(traversal);
+
+            TResult rt;
+
+            if (m_child != null)
+                rt = m_child.Traverse(traversal, fun);
+            else
+                rt = traversal.DefaultResult();
+
+            rt = AttributeValue1.Pop(traversal, a1, rt);
+            rt = AttributeValue0.Pop(traversal, a0, rt);
+
+            return rt;
+        }
+
+        #endregion
+
+        #region IFieldCodeable Members
+
+        public new IEnumerable<FieldCoder> GetFieldCoders()
+        {
+            return base.GetFieldCoders().Base()
+                .Concat(new[] {
+                    new FieldCoder(0, "AttributeValue0", (c, o) 
+                        => c.Code(ref (o as TwoValueAttribute<TValue0, TValue1>).AttributeValue0)),
+
+                    new FieldCoder(1, "AttributeValue1", (c, o) 
+                        => c.Code(ref (o as TwoValueAttribute<TValue0, TValue1>).AttributeValue1))
+                });
+        }
+
+        #endregion
+    }
+}

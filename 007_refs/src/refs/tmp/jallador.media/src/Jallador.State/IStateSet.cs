@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Jallador.State
+{
+    public interface IStateSet
+    {
+        IEnumerable<IState> Items { get; }
+    }
+}

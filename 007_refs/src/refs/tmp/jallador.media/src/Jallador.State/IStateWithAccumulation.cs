@@ -1,0 +1,9 @@
+using Jallador.Runtime;
+
+namespace Jallador.State
+{
+    public interface IStateWithAccumulation : IState, IGenerational
+    {
+        void ResetAccumulatedState();
+    }
+}
