@@ -5,11 +5,10 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Runtime.InteropServices;
-using Jallador.Command;
 using Jallador.Util;
 using Jallador.Sdk;
 
-namespace Jallador
+namespace Jallador.Runtime
 {
     public static class Kernel
     {
@@ -18,6 +17,46 @@ namespace Jallador
         public static CommandQueue CommandQueue
         {
             get { return s_commandQueue; }
+        }
+
+        /// <summary>
+        /// The main-loop command queue (the same as <see cref="CommandQueue"/>).
+        /// </summary>
+        public static CommandQueue CQ
+        {
+            get { return s_commandQueue; }
+        }
+
+        /// <summary>
+        /// Raised in each cycle before and after the command queue is processed.
+        /// </summary>
+        public static event EventHandler PreCQ;
+        public static event EventHandler PostCQ;
+
+        private static volatile bool s_running;
+
+        /// <summary>
+        /// Starts the cycle without a render form: with a message loop, on Application.Idle of
+        /// the caller's own Application.Run; without, on a background thread.
+        /// </summary>
+        public static void Start(bool withMessageLoop)
+        {
+            s_running = true;
+            if (withMessageLoop)
+            {
+                Application.Idle += new EventHandler(OnApplicationIdle);
+                return;
+            }
+            new Thread(() => { while (s_running) Cycle(); }) { IsBackground = true }.Start();
+        }
+
+        /// <summary>
+        /// Stops the cycle.
+        /// </summary>
+        public static void Stop()
+        {
+            s_running = false;
+            Application.Idle -= new EventHandler(OnApplicationIdle);
         }
 
 
@@ -75,8 +114,19 @@ namespace Jallador
 
 #pragma warning disable 168
             while (AppStillIdle)
-            {
+                Cycle();
 
+            // NEVER DO RENDERING HERE !!!! -> due to OnPaint() call in the
+            //	subclassed Video-Window, also FAR from every time, just for
+            //	some synchronization issues .. 
+
+#pragma warning disable 168
+
+            return;
+		}
+
+        private static void Cycle()
+        {
                 if (NeedProcessing)
                 {
                     // invoke rendering
@@ -100,19 +150,12 @@ namespace Jallador
                     Thread.Sleep(10);
 
                 // exec all commands
+                if (PreCQ != null) PreCQ(null, EventArgs.Empty);
                 CommandQueue.ProcessCommands();
+                if (PostCQ != null) PostCQ(null, EventArgs.Empty);
 
                 s_cycles++;
-            }
-
-            // NEVER DO RENDERING HERE !!!! -> due to OnPaint() call in the
-            //	subclassed Video-Window, also FAR from every time, just for
-            //	some synchronization issues .. 
-
-#pragma warning disable 168
-
-            return;
-		}
+        }
 
 
 
@@ -176,6 +219,7 @@ namespace Jallador
 		static Kernel()
 		{
 			s_timer.Start();
+			JalladorExtensibility.RunExecuteMethods();
 		}
     }
 }

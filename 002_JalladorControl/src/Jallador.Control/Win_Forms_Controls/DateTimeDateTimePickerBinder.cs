@@ -22,7 +22,8 @@ namespace Jallador.Control
             }
             else
             {
-                m_value = new SingleValueState<DateTime>(System.DateTime.Now);
+                m_value = value;
+                m_value.Value = System.DateTime.Now;
                 m_dateTimePicker = dateTimePicker;
             }
             m_dateTimePicker.ShowUpDown = true;

@@ -19,9 +19,9 @@ namespace Jallador.Control
             m_keyboard = keyboard;
             m_control = controlledBy;
             controlledBy.KeyDown += 
-                (sender, e) => m_keyboard.SignalKeyDown(e.KeyData);
+                (sender, e) => m_keyboard.SignalKeyDown(e.KeyCode);
             controlledBy.KeyUp +=
-                (sender, e) => m_keyboard.SignalKeyUp(e.KeyData);
+                (sender, e) => m_keyboard.SignalKeyUp(e.KeyCode);
             controlledBy.KeyPress +=
                 (sender, e) => m_keyboard.SignalKeyPress(e.KeyChar);
         }

@@ -65,5 +65,23 @@ namespace Jallador.Control
         {
             get { return m_listSelection; }
         }
+
+        public void TransferStateOut()
+        {
+            if (m_currentGeneration == m_listSelection.Generation)
+                return;
+
+            m_currentGeneration = m_listSelection.Generation;
+
+            m_checkedListBox.ItemCheck -= OnItemCheckChanged;
+            m_checkedListBox.Items.Clear();
+            foreach (T item in m_listSelection.Items)
+            {
+                m_checkedListBox.Items.Add(item, m_listSelection.MultiSelection
+                    ? m_listSelection.SelectedItems.Contains(item)
+                    : item.Equals(m_listSelection.SelectedItem));
+            }
+            m_checkedListBox.ItemCheck += OnItemCheckChanged;
+        }
     }
 }

@@ -1,4 +1,4 @@
-using Jallador.Command;
+using Jallador.Runtime;
 
 namespace Jallador.Commands
 {

@@ -1,5 +1,5 @@
 using System;
-using Jallador.Command;
+using Jallador.Runtime;
 using Jallador.Util;
 
 namespace Jallador.Commands

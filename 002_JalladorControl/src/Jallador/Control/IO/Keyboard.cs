@@ -88,6 +88,12 @@ namespace Jallador.Control
             m_keyChars = string.Empty;
         }
 
+        public object Obj
+        {
+            get;
+            set;
+        }
+
         #endregion
     }
 }

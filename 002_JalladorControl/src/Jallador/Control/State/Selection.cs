@@ -196,6 +196,12 @@ namespace Jallador.Control
             m_selectedItemsChanged = false;
         }
 
+        public object Obj
+        {
+            get;
+            set;
+        }
+
         #endregion
 
         #region Serialization

@@ -1,0 +1,9 @@
+namespace Jallador.Control
+{
+    /// <summary>
+    /// A state holding a bool.
+    /// </summary>
+    public class BoolState : SingleValueState<bool>
+    {
+    }
+}

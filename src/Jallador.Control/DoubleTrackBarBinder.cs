@@ -1,0 +1,61 @@
+using System;
+using Jallador.Runtime;
+using System.Windows.Forms;
+
+namespace Jallador.Control
+{
+    /// <summary>
+    /// Binds a <see cref="SingleValueState{T}"/> of double to a TrackBar (whole steps within its range).
+    /// </summary>
+    [RegisterTypeInfo]
+    public class DoubleTrackBarBinder : IUserInterfaceStateBinder
+    {
+        SingleValueState<double> m_value;
+        TrackBar m_trackBar;
+
+        public void Init(SingleValueState<double> value,
+                TrackBar trackBar)
+        {
+            m_value = value;
+            m_trackBar = trackBar;
+            m_trackBar.ValueChanged +=
+                new EventHandler(OnValueChanged);
+        }
+
+        public void Init(IState state,
+                    object uiElement)
+        {
+            Init((SingleValueState<double>)state, (TrackBar)uiElement);
+        }
+
+        public void Init(IState state,
+                    object form, string trackBarGetter)
+        {
+            var trackBar = form.GetType().
+                GetProperty(trackBarGetter).
+                GetValue(form, null) as TrackBar;
+            if (trackBar == null)
+            {
+                throw new ArgumentException("Could not get TrackBar");
+            }
+            this.Init((SingleValueState<double>)state, trackBar);
+        }
+
+        void OnValueChanged(object sender, EventArgs e)
+        {
+            m_value.Value = m_trackBar.Value;
+        }
+
+        public IState State
+        {
+            get { return m_value; }
+        }
+
+        public void TransferStateOut()
+        {
+            if (m_value.ValueChanged)
+                m_trackBar.Value = (int)System.Math.Max(m_trackBar.Minimum,
+                    System.Math.Min(m_trackBar.Maximum, System.Math.Round(m_value.Value)));
+        }
+    }
+}
