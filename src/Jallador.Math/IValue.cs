@@ -1,0 +1,11 @@
+namespace Jallador.Math
+{
+    /// <summary>
+    /// A value that can be read and written.
+    /// </summary>
+    public interface IValue<T> : IGettableValue<T>
+    {
+        /// <summary>The current value.</summary>
+        new T Val { get; set; }
+    }
+}

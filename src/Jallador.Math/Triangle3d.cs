@@ -1,0 +1,9 @@
+namespace Jallador.Math
+{
+    /// <summary>
+    /// Only named (007 DefaultStates lists it as a state value type); no member is used.
+    /// </summary>
+    public struct Triangle3d
+    {
+    }
+}
