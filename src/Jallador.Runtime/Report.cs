@@ -14,5 +14,13 @@ namespace Jallador.Runtime
         {
             Console.WriteLine(args.Length == 0 ? format : string.Format(format, args));
         }
+
+        /// <summary>
+        /// Writes a formatted line of the given verbosity level to the console.
+        /// </summary>
+        public static void Line(int level, string format, params object[] args)
+        {
+            Line(format, args);
+        }
     }
 }

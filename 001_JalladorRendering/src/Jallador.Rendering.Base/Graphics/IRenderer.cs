@@ -1,6 +1,7 @@
 #region Imports
 
 using Jallador.Algodat;
+using Jallador.Base;
 using Jallador.Runtime;
 using Jallador.Math;
 using Jallador.Rendering.Resources;

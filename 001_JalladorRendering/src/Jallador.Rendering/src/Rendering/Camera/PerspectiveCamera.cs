@@ -42,7 +42,7 @@ namespace Jallador.Rendering
         public override ICamera Clone()
         {
             return new PerspectiveCamera(
-                                        HorizontalFieldOfViewInRadians, 
+                                        FullWindowHorizontalFieldOfViewInRadians, 
                                         Window, 
                                         NearDistance.Val,
                                         FarDistance.Val,

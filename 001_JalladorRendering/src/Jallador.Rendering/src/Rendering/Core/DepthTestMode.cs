@@ -18,7 +18,8 @@ namespace Jallador.Rendering
             return new[]
             {
                 new FieldCoder(0, "DepthEnabled", (c,o)=>c.Code(ref ((DepthTestMode)o).DepthTestEnabled)),
-                new FieldCoder(1, "DepthWriteMask", (c,o)=>c.Code(ref ((DepthTestMode)o).DepthWriteEnabled))
+                new FieldCoder(1, "DepthWriteMask", (c,o)=>c.Code(ref ((DepthTestMode)o).DepthWriteEnabled)),
+                new FieldCoder(2, "Compare", (c,o)=>c.Code(ref ((DepthTestMode)o).Compare))
             };
         }
     }

@@ -107,6 +107,7 @@ namespace Jallador.Rendering
             DirectionalLights.Clear();
             PointLights.Clear();
             SpotLights.Clear();
+            m_namedLights = new SymbolDict<ILightSource>();
         }
 
         /// <summary>

@@ -1,0 +1,189 @@
+// Stand-in for the Direct3D renderer (not rebuilt): an IRenderer that computes projection
+// matrices for real, opens windowed render forms that paint their clear colour, renders to
+// texture targets whose image is a bitmap of the clear colour, and counts draw calls in its
+// RendererStatistics. It draws no pixels of geometry. Members no job calls throw NotSupportedException.
+using System;
+using System.Collections.Generic;
+using Jallador.Base;
+using Jallador.Math;
+using Jallador.Rendering.Resources;
+
+namespace Jallador.Rendering.StandIn
+{
+    public class StandInRenderer : IRenderer
+    {
+        private RendererStatistics m_statistics = new RendererStatistics();
+
+        public StandInRenderer(RendererInitProperties properties)
+        {
+            FillMode = FillMode.Fill;
+            CullMode = CullMode.None;
+        }
+
+        #region Statistics
+
+        public bool RendererStatisticsEnabled { get; set; }
+
+        public RendererStatistics RendererStatistics { get { return m_statistics; } }
+
+        public RendererInfo Info { get { throw new NotSupportedException(); } }
+
+        public void AddMemoryPressure(Guid guid, string description, long size) { throw new NotSupportedException(); }
+
+        public void RemoveMemoryPressure(Guid guid) { throw new NotSupportedException(); }
+
+        public string RendererMemoryStatistics { get { throw new NotSupportedException(); } }
+
+        #endregion
+
+        #region RenderForms
+
+        public IRenderView CreateWindowedRenderForm(int width, int height, string title)
+        {
+            return new StandInRenderForm(width, height, title);
+        }
+
+        public IRenderView CreateWindowedRenderForm(int width, int height, string title, IRenderTarget target) { throw new NotSupportedException(); }
+
+        public IRenderView CreateFullscreenRenderForm(int width, int height, string title) { throw new NotSupportedException(); }
+
+        public IRenderView CreateFullscreenRenderForm(int width, int height, string title, IRenderTarget target) { throw new NotSupportedException(); }
+
+        public IDockableRenderView CreateDockableRenderView(int floatingWidth, int floatingHeight, string title) { throw new NotSupportedException(); }
+
+        public IDockableRenderView CreateDockableRenderView(int floatingWidth, int floatingHeight, string title, IRenderTarget target) { throw new NotSupportedException(); }
+
+        public IRenderView CreateRenderControl(int width, int height) { throw new NotSupportedException(); }
+
+        public void InitRenderControl(IRenderView view) { throw new NotSupportedException(); }
+
+        public IRenderToTextureTarget CreateRenderToTextureTarget(int width, int height)
+        {
+            return new StandInRenderToTextureTarget(width, height);
+        }
+
+        public IRenderToTextureTarget CreateRenderToTextureTarget(int width, int height, RenderTargetProperties properties)
+        {
+            return new StandInRenderToTextureTarget(width, height);
+        }
+
+        #endregion
+
+        #region Shaders, textures, buffers
+
+        public IShaderSourceProvider ShaderSourceProvider { get { throw new NotSupportedException(); } }
+
+        public ISurface CreateSurface(string surfaceIdentifier, CustomShaderSource customShaderSource, string surfaceSource,
+            Dictionary<string, string> shaderIncludeCandidates, IRenderingResourceManager resourceManager)
+        {
+            return new StandInSurface(surfaceIdentifier);
+        }
+
+        public void RemoveSurface(string surfaceIdentifier) { throw new NotSupportedException(); }
+
+        public int SurfaceGeneration(string surfaceIdentifier) { throw new NotSupportedException(); }
+
+        public void UpdateSurface(string surfaceIdentifier) { throw new NotSupportedException(); }
+
+        public void DisposeTexture(Texture texture) { throw new NotSupportedException(); }
+
+        public bool ForceBufferDisposal { get; set; }
+
+        public object CreateBuffer(Array data, Guid guid, bool isDynamic, EventHandler<ResourceLocationArgs> cacheLocationChangedEvent) { throw new NotSupportedException(); }
+
+        public void UpdateBuffer(object declaration, Array data, ShaderSemantic semantic) { throw new NotSupportedException(); }
+
+        public bool PrepareBuffer(object buffer, ShaderSemantic semantic, bool outputEnabled) { throw new NotSupportedException(); }
+
+        public bool PrepareBuffers(object declaration, bool outputEnabled) { throw new NotSupportedException(); }
+
+        public Guid GetBufferGuid(object buffer) { throw new NotSupportedException(); }
+
+        public void UnbindAllBuffers() { throw new NotSupportedException(); }
+
+        public object CreateBufferDeclaration() { throw new NotSupportedException(); }
+
+        public void DisposeBufferDeclaration(object bufferDeclaration, bool disposeBuffers) { throw new NotSupportedException(); }
+
+        #endregion
+
+        #region Draw calls
+
+        public void DrawPrimitives(GeometryMode mode, object bufferDeclaration, bool isIndexed)
+        {
+            if (RendererStatisticsEnabled) m_statistics.DrawCallCountInc();
+        }
+
+        public void DrawPrimitives(GeometryMode mode, object bufferDeclaration, int elementOffset, int primitivesCount, bool isIndexed)
+        {
+            if (!RendererStatisticsEnabled) return;
+            m_statistics.DrawCallCountInc();
+            m_statistics.IncreasePrimitiveCount(primitivesCount);
+        }
+
+        public void BeginScene() { }
+
+        public void EndScene() { }
+
+        #endregion
+
+        #region Projections (columns; view space: +z in front, depth 0 at near, 1 at far)
+
+        public M44d CreateOrthographicProjection(double left, double right, double bottom, double top, double near, double far, bool leftHanded)
+        {
+            return new M44d(
+                new V4d(2 / (right - left), 0, 0, 0),
+                new V4d(0, 2 / (top - bottom), 0, 0),
+                new V4d(0, 0, 1 / (far - near), 0),
+                new V4d((left + right) / (left - right), (top + bottom) / (bottom - top), near / (near - far), 1));
+        }
+
+        public M44d CreatePerspectiveProjection(double left, double right, double bottom, double top, double near, double far, bool leftHanded)
+        {
+            return new M44d(
+                new V4d(2 * near / (right - left), 0, 0, 0),
+                new V4d(0, 2 * near / (top - bottom), 0, 0),
+                new V4d((left + right) / (left - right), (top + bottom) / (bottom - top), far / (far - near), 1),
+                new V4d(0, 0, near * far / (near - far), 0));
+        }
+
+        #endregion
+
+        #region Rasterizer state
+
+        public FillMode FillMode { get; set; }
+
+        public CullMode CullMode { get; set; }
+
+        public BlendMode BlendMode { get; set; }
+
+        public AlphaTestMode AlphaTestMode { get; set; }
+
+        public StencilTestMode StencilTestMode { get; set; }
+
+        public DepthTestMode DepthTestMode { get; set; }
+
+        public bool PointSpriteEnabled { get; set; }
+
+        public bool ForceImmediateRendering { get; set; }
+
+        public AntiAliasingMode AntiAliasingMode { get; set; }
+
+        #endregion
+
+        #region Events
+
+        public event EventHandler DeviceChanged;
+        public event EventHandler DeviceReset;
+        public event EventHandler DeviceDisposing;
+        public event EventHandler DeviceLost;
+
+        #endregion
+
+        public EmptyTexture ExperimentalEmptyTexture { get; set; }
+
+        public void Shutdown() { }
+
+        public void Dispose() { }
+    }
+}
