@@ -49,9 +49,12 @@ namespace Jallador.Algodat
             return false;
         }
 
+        /// <summary>
+        /// The value of the key, or default(T) when no dictionary of the chain holds it.
+        /// </summary>
         public T Get<T>(TKey key)
         {
-            return (T)(object)this[key];
+            return Get(key, default(T));
         }
 
         public T Get<T>(TKey key, T defaultValue)

@@ -12,6 +12,11 @@ namespace Jallador.Rendering
         /// False while the target can not be rendered to (for example a hidden window).
         /// </summary>
         bool IsActive { get; }
+
+        /// <summary>
+        /// The rectangle rendered to.
+        /// </summary>
+        Viewport Viewport { get; }
     }
 
     /// <summary>

@@ -25,6 +25,22 @@ namespace Jallador.Runtime
         }
 
         /// <summary>
+        /// The non-abstract classes derived from the given one.
+        /// </summary>
+        public static IEnumerable<Type> GetAllClassesInheritingFrom(Type baseClass)
+        {
+            return Types.Where(t => t.IsClass && !t.IsAbstract && t.IsSubclassOf(baseClass)).ToArray();
+        }
+
+        /// <summary>
+        /// The non-abstract classes that implement the given interface.
+        /// </summary>
+        public static IEnumerable<Type> GetAllClassesImplementingInterface(Type interfaceType)
+        {
+            return Types.Where(t => t.IsClass && !t.IsAbstract && interfaceType.IsAssignableFrom(t)).ToArray();
+        }
+
+        /// <summary>
         /// The types of Jallador and of the loaded assemblies that reference it.
         /// </summary>
         private static IEnumerable<Type> Types

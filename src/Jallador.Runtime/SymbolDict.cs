@@ -7,5 +7,20 @@ namespace Jallador.Runtime
     /// </summary>
     public class SymbolDict<TValue> : Dictionary<Symbol, TValue>
     {
+        public SymbolDict()
+        {
+        }
+
+        /// <summary>
+        /// The flag is accepted for compatibility; keys are unique either way.
+        /// </summary>
+        public SymbolDict(bool stackDuplicateKeys)
+        {
+        }
+
+        public bool Contains(Symbol key)
+        {
+            return ContainsKey(key);
+        }
     }
 }

@@ -55,6 +55,10 @@ namespace Jallador.Rendering.StandIn
 
         public bool IsActive { get { return Visible && WindowState != FormWindowState.Minimized; } }
 
+        private Viewport m_viewport = new Viewport();
+
+        Viewport IRenderTarget.Viewport { get { return m_viewport; } }
+
         #endregion
 
         #region IRenderForm

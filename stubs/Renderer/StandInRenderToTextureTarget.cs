@@ -23,6 +23,10 @@ namespace Jallador.Rendering.StandIn
 
         public bool IsActive { get { return true; } }
 
+        private Viewport m_viewport = new Viewport();
+
+        public Viewport Viewport { get { return m_viewport; } }
+
         public C4f BackgroundColor { get; set; }
 
         public bool CopyToImage { get; set; }

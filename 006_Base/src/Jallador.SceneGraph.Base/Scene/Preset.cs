@@ -41,7 +41,7 @@ namespace Jallador.SceneGraph
                 if (!state.PresetMap.TryGetValue(m_presetName, out preset))
                     return defaultValue;
 
-                return preset.Get<T>(key);
+                return preset.Get<T>(key, defaultValue);
             }
         }
         

@@ -41,7 +41,9 @@ namespace Jallador.SceneGraph
             var key = new InstanceKey(shortKey, path.LastPath);
 
             m_pathMap.Add(key, value);
-            m_keysMap.Add(shortKey, new List<InstanceKey>() { key });
+            List<InstanceKey> keys;
+            if (m_keysMap.TryGetValue(shortKey, out keys)) keys.Add(key);
+            else m_keysMap.Add(shortKey, new List<InstanceKey>() { key });
 
             if (!usePath)
                 m_commonMap.Add(shortKey, value);

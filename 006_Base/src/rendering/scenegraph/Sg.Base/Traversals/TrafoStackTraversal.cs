@@ -29,7 +29,7 @@ namespace Jallador.SceneGraph
 
         public override void PushTransformNonAccumulative(Trafo3d trafo)
         {
-            PushTransform(State.TrafoStack.Peek().Inverse * trafo);
+            PushTransform(trafo * State.TrafoStack.Peek().Inverse);
         }
 
         public override void PopTransform()
