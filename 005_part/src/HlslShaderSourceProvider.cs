@@ -32,7 +32,7 @@ namespace Jallador.Rendering.Hlsl
 
         private bool TrySourceFromName(string shaderName, out string source)
         {
-            source = Resources.ResourceManager.GetString(shaderName);
+            source = Properties.Resources.ResourceManager.GetString(shaderName);
             return source != null;
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Threading;
 using Jallador.Runtime;
 
 namespace Jallador.Algodat
@@ -67,6 +68,16 @@ namespace Jallador.Algodat
         public bool TryGetValue(string key, out object value)
         {
             return m_ht.TryGetValue(key, out value);
+        }
+
+        /// <summary>
+        /// Saves the map to the file with <see cref="Storage.Save"/>; disposing the returned handle
+        /// cancels a write not yet done.
+        /// </summary>
+        public IDisposable Save(string fileName, Priority priority, WaitMode waitMode, StorageMode mode,
+            CancellationToken cancellationToken, Action onFinished)
+        {
+            return Storage.Save(this, fileName, priority, waitMode, mode, cancellationToken, onFinished);
         }
 
         public IEnumerable<FieldCoder> GetFieldCoders()

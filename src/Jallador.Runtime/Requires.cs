@@ -11,5 +11,21 @@ namespace Jallador.Runtime
         {
             if (!condition) throw new ArgumentException("requirement not met");
         }
+
+        /// <summary>
+        /// Throws if the value is null.
+        /// </summary>
+        public static void NotNull(object value)
+        {
+            if (value == null) throw new ArgumentNullException();
+        }
+
+        /// <summary>
+        /// Throws if the string is null or empty.
+        /// </summary>
+        public static void NotEmpty(string value)
+        {
+            if (string.IsNullOrEmpty(value)) throw new ArgumentException("empty string");
+        }
     }
 }

@@ -30,5 +30,21 @@ namespace Jallador
         {
             return sequence;
         }
+
+        /// <summary>
+        /// A sequence of the one value.
+        /// </summary>
+        public static IEnumerable<T> IntoIEnumerable<T>(this T value)
+        {
+            return new[] { value };
+        }
+
+        /// <summary>
+        /// The elements as an array (evaluated at once, easy to inspect while debugging).
+        /// </summary>
+        public static T[] ToArrayDebug<T>(this IEnumerable<T> sequence)
+        {
+            return sequence.ToArray();
+        }
     }
 }

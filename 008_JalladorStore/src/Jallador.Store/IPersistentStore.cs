@@ -111,7 +111,7 @@ namespace Jallador.Store
         public static void Delete(this IPersistentStore self, params Guid[] primaryKeys)
         {
             foreach (var pk in primaryKeys)
-                self.Delete(pk);
+                self.Delete(typeof(object), pk);
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace Jallador.Store
         public static void Delete(this IPersistentStore self, IEnumerable<Guid> primaryKeys)
         {
             foreach (var pk in primaryKeys)
-                self.Delete(pk);
+                self.Delete(typeof(object), pk);
         }
 
         public static IEnumerable<PersistentInstance> List(
@@ -462,7 +462,7 @@ namespace Jallador.Store
             var prefix = Path.GetFullPath(sourceDirName);
 
             var files = Directory
-                .GetFiles(sourceDirName, "*.*", SearchOption.AllDirectories)
+                .GetFiles(prefix, "*.*", SearchOption.AllDirectories)
                 .Select(s => s.Substring(prefix.Length + 1))
                 .ToArray();
 

@@ -219,7 +219,6 @@ namespace Jallador.Store
             {
                 m_cache[type][pk] = new WeakReference(item);
                 if (m_guid2notFoundOnDisk.ContainsKey(pk)
-                    && m_guid2notFoundOnDisk[pk] == type
                     ) m_guid2notFoundOnDisk.Remove(pk);
             }
 
@@ -476,6 +475,9 @@ namespace Jallador.Store
 
             // cancel potential pending saves
             CancelPendingSave(type, primaryKey);
+            var lazyLockTaken = false;
+            try { m_lazySaveLock.Enter(ref lazyLockTaken); foreach (var x in m_pendingLazySaves.Keys.Where(p => p.PrimaryKey == primaryKey && type.IsAssignableFrom(p.GetType())).ToArray()) m_pendingLazySaves.Remove(x); }
+            finally { if (lazyLockTaken) m_lazySaveLock.Exit(); }
 
             // remove from cache
             var isCached = false;
@@ -732,6 +734,7 @@ namespace Jallador.Store
 
             Report.End();
 
+            lock (m_cache) m_guid2notFoundOnDisk.Clear();
             // explicitly trigger binding
             DiscoverAndBindAllStoredTypes();
         }
