@@ -12,6 +12,7 @@ using Xunit;
 namespace Jallador.Tests
 {
     using Control = System.Windows.Forms.Control;
+    using Keys = System.Windows.Forms.Keys;
 
     public class StateTests
     {

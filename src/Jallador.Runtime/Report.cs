@@ -27,6 +27,14 @@ namespace Jallador.Runtime
             Line(format, args);
         }
 
+        /// <summary>
+        /// Writes a named value ("name: value") to the console.
+        /// </summary>
+        public static void Value(string name, string value)
+        {
+            Line("{0}: {1}", name, value);
+        }
+
         public static void Warn(string format, params object[] args)
         {
             Line("WARNING: " + (args.Length == 0 ? format : string.Format(format, args)));

@@ -34,6 +34,25 @@ namespace Jallador.Runtime
         public static event EventHandler PostCQ;
 
         private static volatile bool s_running;
+        private static EventTable s_eventTable = new EventTable();
+        private static EventQueue s_eventQueue = new EventQueue(s_eventTable);
+
+        /// <summary>
+        /// The event queue: observes event sources, keeps <see cref="EventTable"/> and hands events on.
+        /// </summary>
+        public static EventQueue EQ
+        {
+            get { return s_eventQueue; }
+        }
+
+        /// <summary>
+        /// Which keys and buttons are held, per sender, from the begin and end events of <see cref="EQ"/>.
+        /// </summary>
+        public static EventTable EventTable
+        {
+            get { return s_eventTable; }
+        }
+
 
         /// <summary>
         /// Starts the cycle without a render form: with a message loop, on Application.Idle of

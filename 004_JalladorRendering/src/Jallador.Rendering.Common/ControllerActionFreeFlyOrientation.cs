@@ -15,6 +15,7 @@ namespace Jallador.Rendering
             this.RightFactor = rightFactor;
             this.UpFactor = upFactor;
             this.DampingFactor = dampingFactor;
+            this.UpVector = V3d.ZAxis;
         }
 
         private double m_damping = 0.9;

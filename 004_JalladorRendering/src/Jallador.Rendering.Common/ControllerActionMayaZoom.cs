@@ -33,7 +33,7 @@ namespace Jallador.Rendering
             var dx = state.DeltaF.X;
             var dy = state.DeltaF.Y;
 
-            var dz = ((Fun.Abs(dx) > Fun.Abs(dy)) || XFactor == 0.0 ? XFactor * dx : YFactor * dy);
+            var dz = ((Fun.Abs(dx) > Fun.Abs(dy)) && XFactor != 0.0 ? XFactor * dx : YFactor * dy);
             if (dz == 0.0) { return; }
 
             var ocam = state.Camera as OrthoCamera;

@@ -50,6 +50,7 @@ namespace Jallador.Rendering
                 m_viewTrafoStatic = new ControllableViewTrafo();
                 m_viewTrafoStatic.Location.Val = m_viewTrafo.Location.Val;
                 m_viewTrafoStatic.Forward.Val = m_viewTrafo.Forward.Val;
+                m_viewTrafoStatic.Sky.Val = m_viewTrafo.Sky.Val;
 
                 m_setTargetFun(m_target);
 
@@ -62,6 +63,7 @@ namespace Jallador.Rendering
 
                 m_viewTrafo.Location.Val = m_viewTrafoStatic.Location.Val;
                 m_viewTrafo.Forward.Val = m_viewTrafoStatic.Forward.Val;
+                m_viewTrafo.Sky.Val = m_viewTrafoStatic.Sky.Val;
                 switch (m_nextFaceIndex)
                 {
                     case 1:

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows.Forms;
 using System.Drawing;
 
 
@@ -8,6 +7,7 @@ using Jallador.Math;
 
 namespace Jallador.Rendering
 {
+    using System.Windows.Forms;
     public class ControllerState : IDisposable
     {
         Control m_ctrl;

@@ -1,11 +1,11 @@
 using System;
-using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Jallador.Runtime;
 
 
 namespace Jallador.Rendering
 {
+    using System.Windows.Forms;
     public static class ControlExtensions
     {
         public static IDisposable AttachToKernelEQ(this Control control)

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
 
 namespace Jallador.Rendering
 {
+    using System.Windows.Forms;
     /// <summary>
     /// The CameraController links jallador-built in views with disctinct user-events and transforms perceived changes to the controlled CameraView.
     /// </summary>

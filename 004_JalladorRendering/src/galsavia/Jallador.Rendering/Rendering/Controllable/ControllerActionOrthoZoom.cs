@@ -3,7 +3,7 @@ namespace Jallador.Rendering
     using System;
     using Jallador.Math;
     using Jallador.Runtime;
-    using Jallador.Runtime.Kernel;
+    using static Jallador.Runtime.Kernel;
 
     public class ControllerActionOrthoZoom : IControllerAction
     {
