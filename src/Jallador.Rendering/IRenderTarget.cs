@@ -17,6 +17,11 @@ namespace Jallador.Rendering
         /// The rectangle rendered to.
         /// </summary>
         Viewport Viewport { get; }
+
+        /// <summary>
+        /// The colour the target is cleared to before a frame.
+        /// </summary>
+        Jallador.Math.C4f BackgroundColor { get; set; }
     }
 
     /// <summary>
@@ -24,8 +29,6 @@ namespace Jallador.Rendering
     /// </summary>
     public interface IRenderToTextureTarget : IRenderTarget
     {
-        Jallador.Math.C4f BackgroundColor { get; set; }
-
         /// <summary>
         /// Whether each frame is copied into <see cref="Image"/>.
         /// </summary>

@@ -11,6 +11,14 @@ namespace Jallador.Runtime
         private static System.Collections.Generic.Stack<Tup<string, DateTime>> s_sections;
 
         /// <summary>
+        /// Writes an empty line to the console.
+        /// </summary>
+        public static void Line()
+        {
+            Line(string.Empty);
+        }
+
+        /// <summary>
         /// Writes a formatted line to the console.
         /// </summary>
         public static void Line(string format, params object[] args)

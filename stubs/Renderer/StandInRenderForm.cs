@@ -9,11 +9,18 @@ namespace Jallador.Rendering.StandIn
 {
     public class StandInRenderForm : Form, IRenderView, IRenderTarget, IRenderForm
     {
-        public StandInRenderForm(int width, int height, string title)
+        private IRenderTarget m_target;
+        private C4f m_backgroundColor = new C4f(0, 0, 0, 1);
+
+        /// <summary>
+        /// A window showing itself, or the given render target when there is one.
+        /// </summary>
+        public StandInRenderForm(int width, int height, string title, IRenderTarget target = null)
         {
             ClientSize = new System.Drawing.Size(width, height);
             Text = title;
             BackColor = System.Drawing.Color.Black;
+            m_target = target;
         }
 
         #region IRenderView
@@ -34,7 +41,7 @@ namespace Jallador.Rendering.StandIn
 
         public void SetFullscreen(bool fullscreen, V2i resolution) { throw new NotSupportedException(); }
 
-        public IRenderTarget RenderTarget { get { return this; } }
+        public IRenderTarget RenderTarget { get { return m_target ?? this; } }
 
         public event EventHandler OnChangedSize;
 
@@ -47,6 +54,20 @@ namespace Jallador.Rendering.StandIn
 
         #endregion
 
+        private bool m_closing;
+
+        /// <summary>
+        /// Raises FormClosing once at a time: Mono's Application.Exit closes every form again, so a
+        /// FormClosing handler that calls it (as SimpleRenderApplication's does) would recurse.
+        /// </summary>
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            if (m_closing) return;
+            m_closing = true;
+            try { base.OnFormClosing(e); }
+            finally { m_closing = false; }
+        }
+
         #region IRenderTarget
 
         int IRenderTarget.Width { get { return ClientSize.Width; } }
@@ -58,6 +79,19 @@ namespace Jallador.Rendering.StandIn
         private Viewport m_viewport = new Viewport();
 
         Viewport IRenderTarget.Viewport { get { return m_viewport; } }
+
+        /// <summary>
+        /// The clear colour, which the window is painted in (opaque).
+        /// </summary>
+        public C4f BackgroundColor
+        {
+            get { return m_backgroundColor; }
+            set
+            {
+                m_backgroundColor = value;
+                BackColor = System.Drawing.Color.FromArgb(255, value.ToColor());
+            }
+        }
 
         #endregion
 

@@ -1,7 +1,8 @@
 // Stand-in for the Direct3D renderer (not rebuilt): an IRenderer that computes projection
 // matrices for real, opens windowed render forms that paint their clear colour, renders to
 // texture targets whose image is a bitmap of the clear colour, and counts draw calls in its
-// RendererStatistics. It draws no pixels of geometry. Members no job calls throw NotSupportedException.
+// RendererStatistics. It draws no pixels of geometry; as a managed renderer it keeps no resources.
+// Members no job calls throw NotSupportedException.
 using System;
 using System.Collections.Generic;
 using Jallador.Base;
@@ -10,7 +11,7 @@ using Jallador.Rendering.Resources;
 
 namespace Jallador.Rendering.StandIn
 {
-    public class StandInRenderer : IRenderer
+    public class StandInRenderer : IManagedRenderer
     {
         private RendererStatistics m_statistics = new RendererStatistics();
 
@@ -40,14 +41,33 @@ namespace Jallador.Rendering.StandIn
 
         public IRenderView CreateWindowedRenderForm(int width, int height, string title)
         {
-            return new StandInRenderForm(width, height, title);
+            return CreateWindowedRenderForm(width, height, title, null);
         }
 
-        public IRenderView CreateWindowedRenderForm(int width, int height, string title, IRenderTarget target) { throw new NotSupportedException(); }
+        /// <summary>
+        /// Opens a window that shows the target (or itself, without one).
+        /// </summary>
+        public IRenderView CreateWindowedRenderForm(int width, int height, string title, IRenderTarget target)
+        {
+            var form = new StandInRenderForm(width, height, title, target);
+            form.Show();
+            return form;
+        }
 
-        public IRenderView CreateFullscreenRenderForm(int width, int height, string title) { throw new NotSupportedException(); }
+        public IRenderView CreateFullscreenRenderForm(int width, int height, string title)
+        {
+            return CreateFullscreenRenderForm(width, height, title, null);
+        }
 
-        public IRenderView CreateFullscreenRenderForm(int width, int height, string title, IRenderTarget target) { throw new NotSupportedException(); }
+        /// <summary>
+        /// Opens a maximised window without border (the display mode is not changed).
+        /// </summary>
+        public IRenderView CreateFullscreenRenderForm(int width, int height, string title, IRenderTarget target)
+        {
+            var form = new StandInRenderForm(width, height, title, target) { FormBorderStyle = System.Windows.Forms.FormBorderStyle.None, WindowState = System.Windows.Forms.FormWindowState.Maximized };
+            form.Show();
+            return form;
+        }
 
         public IDockableRenderView CreateDockableRenderView(int floatingWidth, int floatingHeight, string title) { throw new NotSupportedException(); }
 
@@ -55,7 +75,10 @@ namespace Jallador.Rendering.StandIn
 
         public IRenderView CreateRenderControl(int width, int height) { throw new NotSupportedException(); }
 
-        public void InitRenderControl(IRenderView view) { throw new NotSupportedException(); }
+        /// <summary>
+        /// A control of the caller's form renders as it is (nothing to set up).
+        /// </summary>
+        public void InitRenderControl(IRenderView view) { }
 
         public IRenderToTextureTarget CreateRenderToTextureTarget(int width, int height)
         {
@@ -177,6 +200,15 @@ namespace Jallador.Rendering.StandIn
         public event EventHandler DeviceReset;
         public event EventHandler DeviceDisposing;
         public event EventHandler DeviceLost;
+
+        #endregion
+
+        #region Resource management
+
+        public CacheElements DummyCacheElements { get; set; }
+
+        public void InitManagedRenderer(int minLifetime, long maxTexUploadPerFrame, long maxBufUploadPerFrame,
+            int delayAfterTexUpload, int delayAfterBufUpload, ResourcePool texPool, ResourcePool bufPool) { }
 
         #endregion
 

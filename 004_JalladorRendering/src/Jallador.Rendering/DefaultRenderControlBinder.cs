@@ -5,6 +5,7 @@ using Jallador.Runtime;
 using Jallador.SceneGraph;
 using Jallador.Algodat;
 using Jallador.Math;
+using Jallador.Base;
 using System.Collections.Generic;
 
 

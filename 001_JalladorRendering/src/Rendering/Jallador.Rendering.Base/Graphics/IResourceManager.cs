@@ -10,7 +10,8 @@ namespace Jallador.Rendering
     public enum ResourcePool
     {
         VideoMemory,
-        Managed
+        Managed,
+        Default = VideoMemory
     }
 
     [RegisterTypeInfo]

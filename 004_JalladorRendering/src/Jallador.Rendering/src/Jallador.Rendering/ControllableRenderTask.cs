@@ -9,6 +9,8 @@ using System.Windows.Forms;
 using Jallador.Algodat;
 using System.Threading.Tasks;
 using Jallador.Control;
+using Jallador.Base;
+using Keys = System.Windows.Forms.Keys;
 
 namespace Jallador.Rendering
 {

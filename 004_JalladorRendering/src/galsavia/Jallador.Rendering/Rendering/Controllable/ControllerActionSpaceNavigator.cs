@@ -81,6 +81,7 @@ namespace Jallador.Rendering
             {
                 if (m_spaceMouse != null)
                     m_spaceMouse.Disconnect();
+                m_isConnected = false;
 
                 Report.Line("SpaceNavigator disconnected");
             }
