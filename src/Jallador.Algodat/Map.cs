@@ -59,6 +59,14 @@ namespace Jallador.Algodat
             return m_ht.TryGetValue(key, out value) ? (T)value : default(T);
         }
 
+        /// <summary>
+        /// The keys the map holds.
+        /// </summary>
+        public IEnumerable<string> Keys
+        {
+            get { return m_ht.Keys; }
+        }
+
         public bool Contains(string key)
         {
             return m_ht.ContainsKey(key);

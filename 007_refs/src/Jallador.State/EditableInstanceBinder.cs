@@ -3,10 +3,10 @@ using Jallador.SceneGraph;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
 
 namespace Jallador.State
 {
+    using System.Windows.Forms;
     /// <summary>
     /// Binder that handles EditableInstance
     /// </summary>

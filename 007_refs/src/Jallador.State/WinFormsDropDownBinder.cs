@@ -24,6 +24,7 @@ namespace Jallador.State
             m_combox.DropDownStyle = ComboBoxStyle.DropDownList;
             var enumType = Type.GetType(m_spec.TypeName);
             var enumValues = Enum.GetValues(enumType);
+            m_combox.Items.Clear();
 
             foreach (var val in enumValues)
                 m_combox.Items.Add(val);

@@ -81,6 +81,7 @@ namespace Jallador.State
 
         private SyncLogger(int maxUndoRedoCount)
         {
+            m_maxUndoRedoCount = maxUndoRedoCount;
             m_undo = new LimitedStack<Batch>(maxUndoRedoCount);
             m_redo = new LimitedStack<Batch>(maxUndoRedoCount);
         }
@@ -338,7 +339,7 @@ namespace Jallador.State
             var instances = new SymbolDict<Instance>(false);
 
             // perform in batch
-            var ops = new Stack<IOp>(batch.Ops.ToIEnumerableOfT().Reverse());
+            var ops = new Stack<IOp>(execType == ExecuteType.Undo ? batch.Ops : batch.Ops.ToIEnumerableOfT().Reverse());
             var opsCount = batch.Ops.Count;
 
             while (ops.Count != 0)

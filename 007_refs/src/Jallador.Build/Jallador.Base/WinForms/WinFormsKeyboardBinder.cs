@@ -4,12 +4,12 @@ using Jallador.SceneGraph;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
 
 #endregion
 
 namespace Jallador.State
 {
+    using System.Windows.Forms;
     public class WinFormsKeyboardBinder : IBinderWithConnect
     {
         private Keyboard m_keyboard;

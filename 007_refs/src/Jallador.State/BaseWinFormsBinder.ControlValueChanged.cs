@@ -1,0 +1,25 @@
+using System;
+using System.Linq;
+
+namespace Jallador.State
+{
+    public abstract partial class BaseWinFormsBinder<T>
+    {
+        /// <summary>
+        /// Writes the value of the control into every state and raises Changed; a control still showing
+        /// the undefined value of differing states writes nothing.
+        /// </summary>
+        protected void ControlValueChanged()
+        {
+            var value = ControlValue;
+            if (m_isUndefined && Equals(value, UndefinedValue)) return;
+
+            foreach (var state in m_states) m_setter(state, value);
+            m_generations = m_states.AllGenerations().ToList();
+            m_isUndefined = false;
+
+            var handler = Changed;
+            if (handler != null) handler(this, EventArgs.Empty);
+        }
+    }
+}
