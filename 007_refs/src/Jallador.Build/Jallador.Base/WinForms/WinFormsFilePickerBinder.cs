@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
+using Keys = System.Windows.Forms.Keys;
 using System.IO;
 
 #endregion
