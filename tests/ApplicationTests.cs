@@ -44,6 +44,13 @@ namespace Jallador.Tests
         public IRenderView View { get; } = new StandInRenderForm(40, 30, "control");
     }
 
+    /// <summary>A user's form with a task list and a task panel.</summary>
+    class TaskForm : Form
+    {
+        public ComboBox Tasks { get; } = new ComboBox();
+        public RenderTaskPropertiesControl Properties { get; } = new RenderTaskPropertiesControl();
+    }
+
     public class ApplicationTests : IDisposable
     {
         private string m_desktop = Path.Combine(Path.GetTempPath(), "jallador-desktop-" + Guid.NewGuid().ToString("N"));
@@ -239,6 +246,32 @@ namespace Jallador.Tests
         }
 
         [Fact]
+        public void UIBindingsUseTheControlsOfANamedFormAndTakeUpTasksAddedLater()
+        {
+            var app = new RenderApplication();
+            var form = new TaskForm();
+            app.EnvironmentMap["Panel"] = form;
+            app.ControlSceneGraph = new Group(
+                new UIBinding { StateType = typeof(ListSelection<string>), TargetName = RenderApplication.Property.AvailableRenderTasks,
+                    BinderType = typeof(ListSelectionComboBoxBinder<string>), FormsName = "Panel", ControlsName = "Tasks" },
+                new UIMultiBinding { ListSelection = RenderApplication.Property.AvailableRenderTasks, UIBinding = new UIBinding { StateType = typeof(RenderTaskProps),
+                    TargetName = "RenderTaskProperties", BinderType = typeof(RenderTaskPropertiesControlBinder), FormsName = "Panel", ControlsName = "Properties" } });
+            var renderer = new StandInRenderer(null);
+            app.AddTask("first", new RenderTask(renderer, new StandInRenderToTextureTarget(8, 8), null, ""));
+            app.InitApplication();
+            var second = new RenderTask(renderer, new StandInRenderToTextureTarget(8, 8), null, "") { GlobalCullMode = CullMode.Clockwise };
+            app.AddTask("second", second);
+            app.EnvironmentMap.Get<ListSelection<string>>(RenderApplication.Property.AvailableRenderTasks).SelectedItem = "second";
+            app.ControlSceneGraph.Nop(app.RootState);
+
+            Assert.Equal(new[] { "first", "second" }, form.Tasks.Items.Cast<string>());
+            Assert.Equal("second", form.Tasks.SelectedItem);
+            Assert.True(form.Properties.CullingClockWiseRadioButton.Checked);
+            form.Properties.FillPointRadioButton.PerformClick();
+            Assert.Equal(FillMode.Point, second.RenderTaskProperties.GlobalFillMode);
+        }
+
+        [Fact]
         public void SaveToFileAndLoadFromFileRoundTripTheInitAndControlGraphs()
         {
             var app = new RenderApplication();
@@ -264,7 +297,7 @@ namespace Jallador.Tests
         #region A6 Hot keys of the controllable task, A9 panorama
 
         [Fact]
-        public void HotKeysCycleFillAndCullAndSaveScreenshotsAndPanoramas()
+        public void HotKeysCycleFillAndCullToggleOverlaysAndSaveScreenshotsAndPanoramas()
         {
             var store = new DiskStore(Path.Combine(m_desktop, "store"));
             var port = FreePort();
@@ -282,6 +315,8 @@ namespace Jallador.Tests
                         Press(window, Keys.Alt | Keys.W), () => app.GlobalFillMode == FillMode.Fill,
                         Press(window, Keys.Alt | Keys.O), () => app.GlobalCullMode == CullMode.None,
                         Press(window, Keys.Alt | Keys.O), () => app.GlobalCullMode == CullMode.Clockwise,
+                        Press(window, Keys.F), () => app.OverlayFpsEnabled,
+                        Press(window, Keys.L), () => app.HeadLightEnabled,
                         Press(window, Keys.Alt | Keys.F12), () => Desktop("Screenshot").Length == 1,
                         Press(window, Keys.Menu), Press(window, Keys.F12), () => Desktop("Screenshot").Length == 2,
                         Press(window, Keys.F11), () => Desktop("Panorama").Length == 1);

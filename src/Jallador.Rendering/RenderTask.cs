@@ -292,7 +292,8 @@ namespace Jallador.Rendering
         #region ITask
 
         /// <summary>
-        /// Renders a frame (once initialised, while the target is active) and raises <see cref="PostRendered"/>.
+        /// Runs the init and control scene graphs, renders a frame (once initialised, while the
+        /// target is active) and raises <see cref="PostRendered"/>.
         /// </summary>
         public virtual void Perform()
         {
@@ -300,7 +301,7 @@ namespace Jallador.Rendering
             m_initSg.Nop(m_rootState);
             m_controlSg.Nop(m_rootState);
             Render(m_renderTarget);
-            Kernel.NeedProcessing = true;
+            Kernel.NeedProcessing = true;       // a frame: the kernel's next cycle advances its clock
             if (PostRendered != null) PostRendered(this, EventArgs.Empty);
         }
 

@@ -1,12 +1,37 @@
+using Jallador.State;
+
 namespace Jallador.SceneGraph.UI
 {
-    // TEMPORARY until 007 lands
+    /// <summary>
+    /// Toggles the environment bool of a <see cref="KeyTriggeredBoolEnv"/> when its key is down on
+    /// the "DefaultKeyboard" (and takes the key, so that one press toggles once).
+    /// </summary>
     [Rule(typeof(KeyTriggeredBoolEnv))]
     public class KeyTriggeredBoolEnvRule : IRule
     {
-        public KeyTriggeredBoolEnvRule(KeyTriggeredBoolEnv instance, AbstractTraversal traversal) { }
+        private KeyTriggeredBoolEnv m_instance;
+
+        public KeyTriggeredBoolEnvRule(KeyTriggeredBoolEnv instance, AbstractTraversal traversal)
+        {
+            m_instance = instance;
+        }
+
         public void InitForPath(AbstractTraversal t) { }
-        public ISg SetParameters(AbstractTraversal t) { return EmptyLeaf.Singleton; }
-        public bool DisposeAndRemove(DisposeAndRemoveTraversal t) { return true; }
+
+        public ISg SetParameters(AbstractTraversal t)
+        {
+            Keyboard keyboard;
+            if (t.EnvironmentMap.TryGetValueOfType("DefaultKeyboard", out keyboard) && keyboard.IsKeyPressed(m_instance.TriggerKey))
+            {
+                keyboard.ClearKey(m_instance.TriggerKey);
+                t.EnvironmentMap[m_instance.TriggerName] = !t.EnvironmentMap.Get<bool>(m_instance.TriggerName);
+            }
+            return EmptyLeaf.Singleton;
+        }
+
+        public bool DisposeAndRemove(DisposeAndRemoveTraversal t)
+        {
+            return true;
+        }
     }
 }

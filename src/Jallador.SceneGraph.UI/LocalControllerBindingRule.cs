@@ -1,12 +1,54 @@
+using System;
+using Jallador.Rendering;
+using Jallador.State;
+
 namespace Jallador.SceneGraph.UI
 {
-    // TEMPORARY until 007 lands
+    /// <summary>
+    /// Makes the controller state of a <see cref="LocalControllerBinding"/> ("DefaultMouse": a
+    /// <see cref="Mouse"/>, "DefaultKeyboard": a <see cref="Keyboard"/>), binds it to the control
+    /// of the render task's view and puts it into the environment map; the state manager resets
+    /// what it accumulates each cycle.
+    /// </summary>
     [Rule(typeof(LocalControllerBinding))]
     public class LocalControllerBindingRule : IRule
     {
-        public LocalControllerBindingRule(LocalControllerBinding instance, AbstractTraversal traversal) { }
+        private IBinderWithConnect m_binder;
+
+        public LocalControllerBindingRule(LocalControllerBinding instance, AbstractTraversal traversal)
+        {
+            var task = traversal.EnvironmentMap.GetRenderTask();
+            var view = task as ControllableRenderTask;
+            var control = (view != null ? view.RenderView.RenderControl : task.RenderTarget) as System.Windows.Forms.Control;
+            IState state;
+            if (instance.Target == "DefaultMouse")
+            {
+                var mouse = new Mouse();
+                if (control != null) m_binder = new WinFormsMouseBinder(mouse, control);
+                state = mouse;
+            }
+            else if (instance.Target == "DefaultKeyboard")
+            {
+                var keyboard = new Keyboard();
+                if (control != null) m_binder = new WinFormsKeyboardBinder(keyboard, control);
+                state = keyboard;
+            }
+            else throw new ArgumentException("no local controller " + instance.Target);
+            StateManager.Global.Add(state);
+            traversal.EnvironmentMap[instance.Target] = state;
+        }
+
         public void InitForPath(AbstractTraversal t) { }
-        public ISg SetParameters(AbstractTraversal t) { return EmptyLeaf.Singleton; }
-        public bool DisposeAndRemove(DisposeAndRemoveTraversal t) { return true; }
+
+        public ISg SetParameters(AbstractTraversal t)
+        {
+            return EmptyLeaf.Singleton;
+        }
+
+        public bool DisposeAndRemove(DisposeAndRemoveTraversal t)
+        {
+            if (m_binder != null) m_binder.Disconnect();
+            return true;
+        }
     }
 }
