@@ -204,15 +204,17 @@ namespace Jallador.Tests
             app.RemovedRenderTask += (s, e) => events.Add("removed");
             CountingTask every = new CountingTask(), delayed = new CountingTask(), triggered = new CountingTask();
             bool fire = false;
+            int before = -1;
             app.AddTask("every", every);        // cancelled
             Assert.Null(app.GetTask("every"));
             app["every"] = every;
             app.AddTask("delayed", delayed, 60.0);
             app.AddTask("triggered", triggered, () => fire);
 
-            Run(() => app.Run(new Form()), () => every.Performed >= 3, Do(() => fire = true), () => triggered.Performed >= 2);
+            Run(() => app.Run(new Form()), () => every.Performed >= 3, Do(() => { before = triggered.Performed; fire = true; }), () => triggered.Performed >= 2);
 
             Assert.Same(triggered, app["triggered"]);
+            Assert.Equal(0, before);
             Assert.True(every.Performed >= 5);
             Assert.Equal(1, delayed.Performed);
             Assert.True(new[] { every, delayed, triggered }.All(t => t.Added == 1 && t.Initialised == 1));
