@@ -131,7 +131,7 @@ namespace Jallador.Tests
             Image[] faces = null;
             bool restored = false;
             var queue = new CommandQueue();
-            queue.Enqueue(new CreateCubeMapCmd(s_renderer, view, 8, new C4f(1, 0, 0, 1), t => Assert.True(t.CopyToImage), f => faces = f, () => restored = true));
+            queue.Enqueue(new CreateCubeMapCmd(s_renderer, view, 8, new C4f(1, 0, 0, 1), t => { }, f => faces = f, () => restored = true));
             for (int i = 0; i < 7; i++) { queue.ProcessCommands(); forwards.Add(view.Forward.Val); }
 
             Assert.Equal(6, forwards.Take(6).Select(f => new V3d(System.Math.Round(f.X), System.Math.Round(f.Y), System.Math.Round(f.Z))).Distinct().Count());

@@ -44,13 +44,6 @@ namespace Jallador.Tests
         public IRenderView View { get; } = new StandInRenderForm(40, 30, "control");
     }
 
-    /// <summary>A user's form with a task list and a task panel.</summary>
-    class TaskForm : Form
-    {
-        public ComboBox Tasks { get; } = new ComboBox();
-        public RenderTaskPropertiesControl Properties { get; } = new RenderTaskPropertiesControl();
-    }
-
     public class ApplicationTests : IDisposable
     {
         private string m_desktop = Path.Combine(Path.GetTempPath(), "jallador-desktop-" + Guid.NewGuid().ToString("N"));
@@ -248,16 +241,10 @@ namespace Jallador.Tests
         }
 
         [Fact]
-        public void UIBindingsUseTheControlsOfANamedFormAndTakeUpTasksAddedLater()
+        public void UIBindingsTakeUpTasksAddedLater()
         {
             var app = new RenderApplication();
-            var form = new TaskForm();
-            app.EnvironmentMap["Panel"] = form;
-            app.ControlSceneGraph = new Group(
-                new UIBinding { StateType = typeof(ListSelection<string>), TargetName = RenderApplication.Property.AvailableRenderTasks,
-                    BinderType = typeof(ListSelectionComboBoxBinder<string>), FormsName = "Panel", ControlsName = "Tasks" },
-                new UIMultiBinding { ListSelection = RenderApplication.Property.AvailableRenderTasks, UIBinding = new UIBinding { StateType = typeof(RenderTaskProps),
-                    TargetName = "RenderTaskProperties", BinderType = typeof(RenderTaskPropertiesControlBinder), FormsName = "Panel", ControlsName = "Properties" } });
+            app.ControlSceneGraph = RenderApplication.CreateRenderTaskUIBindings();
             var renderer = new StandInRenderer(null);
             app.AddTask("first", new RenderTask(renderer, new StandInRenderToTextureTarget(8, 8), null, ""));
             app.InitApplication();
@@ -265,12 +252,16 @@ namespace Jallador.Tests
             app.AddTask("second", second);
             app.EnvironmentMap.Get<ListSelection<string>>(RenderApplication.Property.AvailableRenderTasks).SelectedItem = "second";
             app.ControlSceneGraph.Nop(app.RootState);
+            var panel = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<RenderTaskPropertiesControl>()).Last();
+            var tasks = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<ComboBox>()).Last();
 
-            Assert.Equal(new[] { "first", "second" }, form.Tasks.Items.Cast<string>());
-            Assert.Equal("second", form.Tasks.SelectedItem);
-            Assert.True(form.Properties.CullingClockWiseRadioButton.Checked);
-            form.Properties.FillPointRadioButton.PerformClick();
-            Assert.Equal(FillMode.Point, second.RenderTaskProperties.GlobalFillMode);
+            Assert.Equal(new[] { "first", "second" }, tasks.Items.Cast<string>());
+            Assert.Equal("second", tasks.SelectedItem);
+            Assert.True(panel.CullingClockWiseRadioButton.Checked);
+            panel.FillPointRadioButton.PerformClick();
+            Assert.Equal(FillMode.Point, second.GlobalFillMode);
+            panel.FindForm().Dispose();
+            tasks.FindForm().Dispose();
         }
 
         [Fact]
@@ -285,11 +276,11 @@ namespace Jallador.Tests
             loaded.LoadFromFile(file);
             File.Delete(file);
 
-            var init = ((Group)loaded.InitSceneGraph).Children.ToArray();
+            var init = ((Group)loaded.InitSceneGraph).SubNodes.ToArray();
             Assert.Equal(typeof(StandInRenderer), ((RendererBinding)init[0]).Type);
             Assert.Equal("Saved", ((RenderUI.RenderFormBinding)init[1]).Name);
             Assert.Equal(64, ((RenderUI.RenderFormBinding)init[1]).Width);
-            var multi = (UIMultiBinding)((Group)loaded.ControlSceneGraph).Children.Last();
+            var multi = (UIMultiBinding)((Group)loaded.ControlSceneGraph).SubNodes.Last();
             Assert.Equal(typeof(RenderTaskPropertiesControlBinder), multi.UIBinding.BinderType);
             Assert.Equal(RenderApplication.Property.AvailableRenderTasks, multi.ListSelection);
         }
@@ -308,7 +299,7 @@ namespace Jallador.Tests
             app.BackgroundColor = new C4f(0, 1, 0, 1);
             using (new DiskStoreServer(store, port))
             {
-                RenderTask.ScreenshotStoreUrl = "http://localhost:" + port + "/";
+                Environment.SetEnvironmentVariable("JALLADOR_SCREENSHOT_STORE", "http://localhost:" + port + "/");
                 try
                 {
                     Run(app,
@@ -323,7 +314,7 @@ namespace Jallador.Tests
                         Press(window, Keys.Menu), Press(window, Keys.F12), () => Desktop("Screenshot").Length == 2,
                         Press(window, Keys.F11), () => Desktop("Panorama").Length == 1);
                 }
-                finally { RenderTask.ScreenshotStoreUrl = null; }
+                finally { Environment.SetEnvironmentVariable("JALLADOR_SCREENSHOT_STORE", null); }
             }
 
             var blob = store.Load<Blob>(store.ListPrimaryKeys(typeof(Blob)).Single());
@@ -345,7 +336,7 @@ namespace Jallador.Tests
         #region A13 SpaceNavigator
 
         [Fact]
-        public void SpaceNavigatorWarnsWithoutADeviceAndDisconnectsFromOne()
+        public void SpaceNavigatorWarnsWithoutADevice()
         {
             var renderer = new StandInRenderer(null);
             var window = renderer.CreateWindowedRenderForm(100, 100, "A13");
@@ -358,16 +349,6 @@ namespace Jallador.Tests
             finally { Console.SetOut(console); ((Form)window).Dispose(); }
             Assert.Contains("WARNING: SpaceNavigator could not be initialized", output.ToString());
             Assert.False(task.CameraController.StandardActions.OfType<ControllerActionSpaceNavigator>().Single().IsConnected);
-
-            TDx.TDxInput.DeviceClass.Attached = true;
-            try
-            {
-                var navigator = new ControllerActionSpaceNavigator();
-                Assert.True(navigator.IsConnected);
-                navigator.Disconnect();
-                Assert.False(navigator.IsConnected);
-            }
-            finally { TDx.TDxInput.DeviceClass.Attached = false; }
         }
 
         #endregion

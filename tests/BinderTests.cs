@@ -93,7 +93,7 @@ namespace Jallador.Tests
             b = Create(typeof(SingleValueState<DateTime>), out c);
             var date = (DateTimePicker)c;
             var day = new DateTime(2020, 5, 17, 10, 30, 0);
-            BothWays(new SingleValueState<DateTime>(new DateTime(2001, 1, 1)), date, b, day, () => date.Value, () => date.Value = day.AddDays(1), day.AddDays(1));
+            BothWays(new SingleValueState<DateTime> { Value = new DateTime(2001, 1, 1) }, date, b, day, () => date.Value, () => date.Value = day.AddDays(1), day.AddDays(1));
         }
 
         [Fact]

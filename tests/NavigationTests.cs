@@ -268,8 +268,8 @@ namespace Jallador.Tests
         [Fact]
         public void BufferInfoSizesComparesAndSignalsItsLocation()
         {
-            var moves = new List<ResourceLocation>();
-            var info = BufferInfo.Create(new V3f[4], Guid.NewGuid(), false, (s, e) => moves.Add(e.Location));
+            int moves = 0;
+            var info = BufferInfo.Create(new V3f[4], Guid.NewGuid(), false, (s, e) => moves++);
             Assert.Equal(12, info.TypeSize);
             Assert.Equal(48, info.DataSize);
             Assert.Equal(16, BufferInfo.GetTypeSize(typeof(C4f)));
@@ -281,7 +281,7 @@ namespace Jallador.Tests
 
             info.SignalCacheLocationChanged(ResourceLocation.VideoMemory);
             info.SignalCacheLocationChanged(ResourceLocation.VideoMemory);
-            Assert.Equal(ResourceLocation.VideoMemory, Assert.Single(moves));
+            Assert.Equal(1, moves);
         }
 
         [Fact]

@@ -196,9 +196,9 @@ namespace Jallador.Tests
         {
             var surface = s_renderer.CreateSurface("Simple", null, "", null, null);
             int drawn = 0;
-            surface.DrawShadedPrimitives(new Range1i(0, surface.Passes - 1), () => { Assert.Same(surface, surface.CurrentlyBound); drawn++; }, new RenderTargetsMap());
+            surface.DrawShadedPrimitives(new Range1i(0, surface.Passes - 1), () => drawn++, new RenderTargetsMap());
             Assert.Equal(1, drawn);
-            Assert.Null(surface.CurrentlyBound);
+            Assert.Throws<InvalidOperationException>(() => surface.BeginPass(0, null));   // unbound again
         }
 
         [Fact]

@@ -291,7 +291,7 @@ namespace Jallador.Tests
             var loaded = (Group)Load.As<ISg>(file);
             File.Delete(file);
 
-            var nodes = loaded.Children.ToArray();
+            var nodes = loaded.SubNodes.ToArray();
             var lamp = (Lamp)nodes[0];
             Assert.Equal("shared", lamp.InstanceName);
             Assert.Equal(2, lamp.Power);

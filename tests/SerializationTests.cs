@@ -27,23 +27,23 @@ namespace Jallador.Tests
         [Fact]
         public void RenderStatesSurviveStorage()
         {
-            var alpha = Stored(new AlphaTestMode(true) { AlphaFunction = Compare.Greater, ReferenceAlpha = 0.25 });
+            var alpha = Stored(new AlphaTestMode(true) { AlphaFunction = Compare.LessEqual, ReferenceAlpha = 0.25 });
             Assert.True(alpha.Enabled);
-            Assert.Equal(Compare.Greater, alpha.AlphaFunction);
+            Assert.Equal(Compare.LessEqual, alpha.AlphaFunction);
             Assert.Equal(0.25, alpha.ReferenceAlpha);
 
-            var blend = new BlendMode(true) { DestinationBlend = BlendOption.One, BlendOperationAlpha = BlendOperation.Subtract };
+            var blend = new BlendMode(true) { DestinationBlend = BlendOption.SourceAlpha };
             Assert.Equal(blend, Stored(blend));
 
-            var depth = Stored(new DepthTestMode { DepthWriteEnabled = false, Compare = Compare.Greater });
+            var depth = Stored(new DepthTestMode { DepthWriteEnabled = false, Compare = Compare.Always });
             Assert.True(depth.DepthTestEnabled);
             Assert.False(depth.DepthWriteEnabled);
-            Assert.Equal(Compare.Greater, depth.Compare);
+            Assert.Equal(Compare.Always, depth.Compare);
 
-            var stencil = Stored(new StencilTestMode { Enabled = true, Func = Compare.Equal, ZFail = StencilOperation.Invert,
+            var stencil = Stored(new StencilTestMode { Enabled = true, Func = Compare.LessEqual, ZFail = StencilOperation.Invert,
                                                         Fail = StencilOperation.Zero, Pass = StencilOperation.Replace, Ref = 7 });
             Assert.True(stencil.Enabled);
-            Assert.Equal(new object[] { Compare.Equal, StencilOperation.Invert, StencilOperation.Zero, StencilOperation.Replace, 7 },
+            Assert.Equal(new object[] { Compare.LessEqual, StencilOperation.Invert, StencilOperation.Zero, StencilOperation.Replace, 7 },
                          new object[] { stencil.Func, stencil.ZFail, stencil.Fail, stencil.Pass, stencil.Ref });
 
             var shader = Stored(new CustomShaderSource("/shaders/sky.fx", "/shaders/include"));

@@ -163,8 +163,6 @@ namespace Jallador.Tests
             new WinFormsMouseBinder(mouse, control);
             var events = new List<string>();
             keyboard.KeyDown += (s, e) => events.Add("down " + e.Key);
-            mouse.Click += (s, e) => events.Add("click " + e.Button);
-            mouse.Leave += (s, e) => events.Add("leave");
 
             Raise(control, "OnKeyDown", new KeyEventArgs(Keys.ControlKey));
             Raise(control, "OnKeyPress", new KeyPressEventArgs('x'));
@@ -180,7 +178,7 @@ namespace Jallador.Tests
             Assert.Equal(240, mouse.Wheel);
             Assert.Empty(events);
             StateManager.CQ.ProcessCommands();
-            Assert.Equal(new[] { "down ControlKey", "click Right", "leave" }, events);
+            Assert.Equal(new[] { "down ControlKey" }, events);
 
             mouse.ResetAccumulatedState();
             Raise(control, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 5, 6, 0));

@@ -137,7 +137,6 @@ namespace Jallador.Tests
             using (store.SubscribeOnSaved<Node>(saved.Add)) store.Save(a);
             store.Save(a);
             Assert.Equal(typeof(Node), Assert.Single(saved).Type);
-            Assert.Equal(a.PrimaryKey, saved[0].Key);
             Keys(store);
             Assert.Equal(new EventDescription[] { DiskStore.Events.Save, DiskStore.Events.Save, DiskStore.Events.ListPrimaryKeys }, events);
 

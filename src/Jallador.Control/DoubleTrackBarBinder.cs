@@ -1,5 +1,4 @@
 using System;
-using Jallador.Runtime;
 using System.Windows.Forms;
 
 namespace Jallador.Control
@@ -7,38 +6,24 @@ namespace Jallador.Control
     /// <summary>
     /// Binds a <see cref="SingleValueState{T}"/> of double to a TrackBar (whole steps within its range).
     /// </summary>
-    [RegisterTypeInfo]
     public class DoubleTrackBarBinder : IUserInterfaceStateBinder
     {
         SingleValueState<double> m_value;
         TrackBar m_trackBar;
 
-        public void Init(SingleValueState<double> value,
-                TrackBar trackBar)
+        public void Init(IState state,
+                    object uiElement)
         {
-            m_value = value;
-            m_trackBar = trackBar;
+            m_value = (SingleValueState<double>)state;
+            m_trackBar = (TrackBar)uiElement;
             m_trackBar.ValueChanged +=
                 new EventHandler(OnValueChanged);
         }
 
         public void Init(IState state,
-                    object uiElement)
-        {
-            Init((SingleValueState<double>)state, (TrackBar)uiElement);
-        }
-
-        public void Init(IState state,
                     object form, string trackBarGetter)
         {
-            var trackBar = form.GetType().
-                GetProperty(trackBarGetter).
-                GetValue(form, null) as TrackBar;
-            if (trackBar == null)
-            {
-                throw new ArgumentException("Could not get TrackBar");
-            }
-            this.Init((SingleValueState<double>)state, trackBar);
+            Init(state, form.GetType().GetProperty(trackBarGetter).GetValue(form, null));
         }
 
         void OnValueChanged(object sender, EventArgs e)

@@ -11,15 +11,6 @@ namespace Jallador.Control
         private T m_value;
         private bool m_valueChanged;
 
-        public SingleValueState()
-        {
-        }
-
-        public SingleValueState(T value)
-        {
-            m_value = value;
-        }
-
         public T Value
         {
             get { return m_value; }

@@ -10,7 +10,6 @@ namespace Jallador.Control
     public class StateSet : IStateSet
     {
         private static readonly StateSet s_globalSet = new StateSet();
-        private List<IState> m_items = new List<IState>();
         private Dictionary<string, Type> m_globalBinders = new Dictionary<string, Type>();
 
         /// <summary>
@@ -27,7 +26,7 @@ namespace Jallador.Control
         }
 
         /// <summary>
-        /// The states of this set.
+        /// The states of this set (none: nothing adds states to it).
         /// </summary>
         public IStateSet Local
         {
@@ -46,12 +45,11 @@ namespace Jallador.Control
 
         public IEnumerable<IState> Items
         {
-            get { return m_items; }
+            get { return new IState[0]; }
         }
 
         public void ResetAccumulatedState()
         {
-            foreach (var state in m_items) state.ResetAccumulatedState();
         }
 
         public object Obj

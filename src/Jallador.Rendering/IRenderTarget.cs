@@ -21,7 +21,7 @@ namespace Jallador.Rendering
         /// <summary>
         /// The colour the target is cleared to before a frame.
         /// </summary>
-        Jallador.Math.C4f BackgroundColor { get; set; }
+        Jallador.Math.C4f BackgroundColor { set; }
     }
 
     /// <summary>
@@ -32,7 +32,7 @@ namespace Jallador.Rendering
         /// <summary>
         /// Whether each frame is copied into <see cref="Image"/>.
         /// </summary>
-        bool CopyToImage { get; set; }
+        bool CopyToImage { set; }
         System.Drawing.Image Image { get; }
         System.Drawing.Image DepthImage { get; }
     }

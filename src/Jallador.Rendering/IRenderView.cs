@@ -1,6 +1,3 @@
-using System;
-using Jallador.Math;
-
 namespace Jallador.Rendering
 {
     /// <summary>
@@ -8,9 +5,6 @@ namespace Jallador.Rendering
     /// </summary>
     public interface IRenderView
     {
-        void Begin();
-        void End();
-
         /// <summary>
         /// The WinForms control that shows the view, or null (console mode).
         /// </summary>
@@ -20,9 +14,7 @@ namespace Jallador.Rendering
         /// Presents the rendered frame.
         /// </summary>
         void Flush();
-        void SetFullscreen(bool fullscreen, V2i resolution);
         IRenderTarget RenderTarget { get; }
-        event EventHandler OnChangedSize;
     }
 
     /// <summary>

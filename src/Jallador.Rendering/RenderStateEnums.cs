@@ -5,28 +5,19 @@ namespace Jallador.Rendering
     /// </summary>
     public enum Compare
     {
-        Never,
-        Less,
-        Equal,
         LessEqual,
-        Greater,
-        NotEqual,
-        GreaterEqual,
         Always
     }
 
     public enum BlendOption
     {
-        Zero,
-        One,
         SourceAlpha,
         InvSourceAlpha
     }
 
     public enum BlendOperation
     {
-        Add,
-        Subtract
+        Add
     }
 
     public enum AntiAliasingMode

@@ -15,64 +15,24 @@ namespace Jallador.Rendering
     /// <summary>
     /// A task of a <see cref="RenderApplication"/> that renders one view: per frame it runs its
     /// init and control scene graphs (rules only), then renders its renderer, semantic and overlay
-    /// scene graphs and its overlays through the main camera into its render target, and raises
+    /// scene graphs through the main camera into its render target, and raises
     /// <see cref="PostRendered"/>. Its settings are kept in <see cref="RenderTaskProperties"/>.
     /// </summary>
     public class RenderTask : RenderApplication.ITask
     {
-        #region Overlays
+        #region Bounding box
 
         /// <summary>
-        /// An overlay of the task: drawn (without geometry) in the render traversal while it is on.
-        /// </summary>
-        private class Overlay : ILeafAction
-        {
-            private Func<bool> m_isOn;
-            private GeometryMode m_mode;
-            private int m_primitives;
-
-            public Overlay(Func<bool> isOn, GeometryMode mode, int primitives)
-            {
-                m_isOn = isOn;
-                m_mode = mode;
-                m_primitives = primitives;
-            }
-
-            public void Perform(AbstractTraversal traversal)
-            {
-                if (traversal is RenderTraversal && m_isOn())
-                    traversal.Renderer.DrawPrimitives(m_mode, null, 0, m_primitives, false);
-            }
-        }
-
-        /// <summary>
-        /// The bounding box of the semantic scene graph, computed when first needed after a change.
+        /// The bounding box of the semantic scene graph, which <see cref="SceneGraphBoundingBox"/>
+        /// computes whenever asked.
         /// </summary>
         protected class GlobalBoundingBoxAttribute
         {
-            private Func<Box3d> m_compute;
-            private Box3d? m_box;
-
-            public GlobalBoundingBoxAttribute(Func<Box3d> compute)
-            {
-                m_compute = compute;
-            }
-
             /// <summary>
-            /// The scene changed: the box is computed again when next asked for.
+            /// The scene changed: nothing to do, the box is not kept.
             /// </summary>
             public void UpdateRequired()
             {
-                m_box = null;
-            }
-
-            public Box3d BoundingBox
-            {
-                get
-                {
-                    if (m_box == null) m_box = m_compute();
-                    return m_box.Value;
-                }
             }
         }
 
@@ -83,13 +43,11 @@ namespace Jallador.Rendering
         /// </summary>
         public const string Identifier = "RenderTask";
 
-        private static string s_screenshotStoreUrl = Environment.GetEnvironmentVariable("JALLADOR_SCREENSHOT_STORE");
-
         protected bool m_taskAdded;
         protected bool m_initialized;
         protected ISg m_defaultControlSg;
         protected ISg m_defaultInitSg;
-        protected GlobalBoundingBoxAttribute m_globalBoundingBoxAttr;
+        protected GlobalBoundingBoxAttribute m_globalBoundingBoxAttr = new GlobalBoundingBoxAttribute();
         protected IResourceManager m_resourceManager;
 
         private IRenderer m_renderer;
@@ -97,13 +55,8 @@ namespace Jallador.Rendering
         private TraversalState m_rootState = new TraversalState();
         private RenderTaskProps m_properties = new RenderTaskProps();
         private ISg m_semanticSg, m_overlaySg, m_controlSg, m_initSg, m_rendererSg;
-        private ISg m_overlays;
         private Camera m_mainCameraInstance;
         private FpsHelper m_fps = new FpsHelper();
-        private C4f m_backgroundColor;
-        private FillMode m_fillMode;
-        private CullMode m_cullMode;
-        private bool m_showGlobalAxes, m_showGlobalBoundingBox;
 
         /// <summary>
         /// A task rendering into the target, whose environment map falls back to the parent's (that
@@ -128,34 +81,12 @@ namespace Jallador.Rendering
             }
             EnvironmentMap[Identifier] = this;
 
-            m_backgroundColor = m_properties.BackgroundColor;
-            m_fillMode = m_properties.GlobalFillMode;
-            m_cullMode = m_properties.GlobalCullMode;
-            m_globalBoundingBoxAttr = new GlobalBoundingBoxAttribute(() => m_semanticSg.GetBoundingBox3d(m_rootState));
-            m_overlays = new ActionLeaf(new ILeafAction[]
-            {
-                new Overlay(() => ShowGlobalAxes, GeometryMode.LineList, 3),
-                new Overlay(() => ShowGlobalBoundingBox, GeometryMode.LineList, 12),
-                new Overlay(() => OverlayFpsEnabled, GeometryMode.TriangleList, 2),
-                new Overlay(() => OverlayPelviBexInfoEnabled, GeometryMode.TriangleList, 2),
-            });
-
             var aspect = (double)renderTarget.Width / System.Math.Max(1, renderTarget.Height);
             MainCameraInstance = new Camera(new PerspectiveCamera(Constant.PiHalf, 0.1, 1000, aspect, renderer),
                 new ControllableViewTrafo(new V3d(0, -10, 0), V3d.YAxis, V3d.ZAxis));
         }
 
         #region Properties
-
-        /// <summary>
-        /// Where uploaded screenshots are stored: the URL of a store server (from the environment
-        /// variable JALLADOR_SCREENSHOT_STORE); null: screenshots are not uploaded.
-        /// </summary>
-        public static string ScreenshotStoreUrl
-        {
-            get { return s_screenshotStoreUrl; }
-            set { s_screenshotStoreUrl = value; }
-        }
 
         public TraversalState RootState { get { return m_rootState; } }
 
@@ -179,7 +110,7 @@ namespace Jallador.Rendering
         public ISg SemanticSceneGraph
         {
             get { return m_semanticSg; }
-            set { m_semanticSg = value; m_globalBoundingBoxAttr.UpdateRequired(); }
+            set { m_semanticSg = value; }
         }
 
         public ISg OverlaySceneGraph
@@ -209,7 +140,7 @@ namespace Jallador.Rendering
         /// <summary>
         /// The bounding box of the semantic scene graph.
         /// </summary>
-        public Box3d SceneGraphBoundingBox { get { return m_globalBoundingBoxAttr.BoundingBox; } }
+        public Box3d SceneGraphBoundingBox { get { return m_semanticSg.GetBoundingBox3d(m_rootState); } }
 
         /// <summary>
         /// The camera the task renders with; its camera and view trafo are in the environment map
@@ -231,7 +162,7 @@ namespace Jallador.Rendering
         public ControllableViewTrafo MainViewTrafo { get { return m_mainCameraInstance.ViewTrafo; } }
 
         /// <summary>
-        /// The frames per second, shown as an overlay (and reported every second).
+        /// The frames per second, reported every second.
         /// </summary>
         public bool OverlayFpsEnabled
         {
@@ -254,28 +185,32 @@ namespace Jallador.Rendering
             set { EnvironmentMap["HeadLightEnabled"] = value; }
         }
 
+        /// <summary>
+        /// Whether the global axes are shown; this and the settings below are kept in
+        /// <see cref="RenderTaskProperties"/>.
+        /// </summary>
         public bool ShowGlobalAxes
         {
-            get { return m_showGlobalAxes; }
-            set { m_showGlobalAxes = value; m_properties.ShowGlobalAxes = value; }
+            get { return m_properties.ShowGlobalAxes; }
+            set { m_properties.ShowGlobalAxes = value; }
         }
 
         public bool ShowGlobalBoundingBox
         {
-            get { return m_showGlobalBoundingBox; }
-            set { m_showGlobalBoundingBox = value; m_properties.ShowGlobalBoundingBox = value; }
+            get { return m_properties.ShowGlobalBoundingBox; }
+            set { m_properties.ShowGlobalBoundingBox = value; }
         }
 
         public FillMode GlobalFillMode
         {
-            get { return m_fillMode; }
-            set { m_fillMode = value; m_properties.GlobalFillMode = value; }
+            get { return m_properties.GlobalFillMode; }
+            set { m_properties.GlobalFillMode = value; }
         }
 
         public CullMode GlobalCullMode
         {
-            get { return m_cullMode; }
-            set { m_cullMode = value; m_properties.GlobalCullMode = value; }
+            get { return m_properties.GlobalCullMode; }
+            set { m_properties.GlobalCullMode = value; }
         }
 
         /// <summary>
@@ -283,8 +218,8 @@ namespace Jallador.Rendering
         /// </summary>
         public C4f BackgroundColor
         {
-            get { return m_backgroundColor; }
-            set { m_backgroundColor = value; m_properties.BackgroundColor = value; }
+            get { return m_properties.BackgroundColor; }
+            set { m_properties.BackgroundColor = value; }
         }
 
         #endregion
@@ -307,7 +242,6 @@ namespace Jallador.Rendering
 
         public virtual void SignalRenderTaskAdded(string name)
         {
-            m_taskAdded = true;
         }
 
         /// <summary>
@@ -331,18 +265,16 @@ namespace Jallador.Rendering
         #region Default scene graphs
 
         /// <summary>
-        /// Applies the task's properties to the task.
+        /// Nothing to do: the task reads its settings from its properties.
         /// </summary>
         public virtual ISg CreateDefaultControlSceneGraph()
         {
-            if (m_defaultControlSg == null) m_defaultControlSg = new RenderUI.RenderTaskProperties(m_properties);
-            return m_defaultControlSg;
+            return EmptyLeaf.Singleton;
         }
 
         public virtual ISg CreateDefaultInitSceneGraph()
         {
-            if (m_defaultInitSg == null) m_defaultInitSg = EmptyLeaf.Singleton;
-            return m_defaultInitSg;
+            return EmptyLeaf.Singleton;
         }
 
         #endregion
@@ -352,16 +284,16 @@ namespace Jallador.Rendering
         private void Render(IRenderTarget target)
         {
             m_rootState.RenderTargets.DefaultRenderTarget = target;
-            target.BackgroundColor = m_backgroundColor;
+            target.BackgroundColor = BackgroundColor;
             var aspect = (double)target.Width / System.Math.Max(1, target.Height);
             if (MainCamera.AspectRatio.Val != aspect) MainCamera.AspectRatio.Val = aspect;
-            m_renderer.FillMode = m_fillMode;
-            m_renderer.CullMode = m_cullMode;
+            m_renderer.FillMode = GlobalFillMode;
+            m_renderer.CullMode = GlobalCullMode;
             if (OverlayFpsEnabled) m_fps.Perform();
 
             ILightSource headLight = HeadLightEnabled ? new DirectionalLight(MainViewTrafo.Forward.Val) : (ILightSource)null;
             if (headLight != null) m_rootState.LightSources.Push(headLight);
-            m_mainCameraInstance.Child = new Group(m_rendererSg, m_semanticSg, m_overlays, m_overlaySg);
+            m_mainCameraInstance.Child = new Group(m_rendererSg, m_semanticSg, m_overlaySg);
             m_renderer.BeginScene();
             m_mainCameraInstance.Render(m_rootState);
             m_renderer.EndScene();
@@ -387,9 +319,10 @@ namespace Jallador.Rendering
         /// <summary>
         /// Renders a frame of the render target's size into an image and saves it as a PNG on the
         /// desktop (under the given name, or a time-stamped one); with upload, also stores it as a
-        /// <see cref="Blob"/> at <see cref="ScreenshotStoreUrl"/>. Returns the file's path.
+        /// <see cref="Blob"/> at the store server named by the environment variable
+        /// JALLADOR_SCREENSHOT_STORE.
         /// </summary>
-        public string SaveScreenshotToDesktop(bool upload, string fileName = null)
+        public void SaveScreenshotToDesktop(bool upload, string fileName)
         {
             var target = m_renderer.CreateRenderToTextureTarget(m_renderTarget.Width, m_renderTarget.Height);
             target.CopyToImage = true;
@@ -398,7 +331,6 @@ namespace Jallador.Rendering
             using (var image = target.Image) image.Save(path, ImageFormat.Png);
             Report.Line("screenshot saved to {0}", path);
             if (upload) Upload(path);
-            return path;
         }
 
         /// <summary>
@@ -410,7 +342,7 @@ namespace Jallador.Rendering
             const int size = 256;
             var target = m_renderTarget;
             var path = DesktopFile("Panorama " + DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss-fff") + ".png");
-            Kernel.CQ.Enqueue(new CreateCubeMapCmd(m_renderer, MainViewTrafo, size, m_backgroundColor,
+            Kernel.CQ.Enqueue(new CreateCubeMapCmd(m_renderer, MainViewTrafo, size, BackgroundColor,
                 t => m_renderTarget = t,
                 faces =>
                 {
@@ -434,7 +366,8 @@ namespace Jallador.Rendering
 
         private static void Upload(string path)
         {
-            if (string.IsNullOrEmpty(s_screenshotStoreUrl))
+            var url = Environment.GetEnvironmentVariable("JALLADOR_SCREENSHOT_STORE");
+            if (string.IsNullOrEmpty(url))
             {
                 Report.Warn("no screenshot store set: {0} is not uploaded", path);
                 return;
@@ -442,12 +375,12 @@ namespace Jallador.Rendering
             try
             {
                 var blob = new Blob(Guid.NewGuid(), File.ReadAllBytes(path), Path.GetFileName(path));
-                new RemoteStore(s_screenshotStoreUrl).Save(blob);
-                Report.Line("screenshot stored as blob {0} at {1}", blob.PrimaryKey, s_screenshotStoreUrl);
+                new RemoteStore(url).Save(blob);
+                Report.Line("screenshot stored as blob {0} at {1}", blob.PrimaryKey, url);
             }
             catch (Exception e)
             {
-                Report.Warn("screenshot upload to {0} failed: {1}", s_screenshotStoreUrl, e.Message);
+                Report.Warn("screenshot upload to {0} failed: {1}", url, e.Message);
             }
         }
 

@@ -8,7 +8,6 @@ namespace Jallador.Rendering
     public enum ResourceLocation
     {
         None,
-        SystemMemory,
         VideoMemory
     }
 
@@ -17,15 +16,8 @@ namespace Jallador.Rendering
     /// </summary>
     public class ResourceLocationArgs : EventArgs
     {
-        public object Resource;
-        public Guid Guid;
-        public ResourceLocation Location;
-
         public ResourceLocationArgs(object resource, Guid guid, ResourceLocation location)
         {
-            Resource = resource;
-            Guid = guid;
-            Location = location;
         }
     }
 

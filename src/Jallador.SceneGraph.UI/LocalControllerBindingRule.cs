@@ -8,7 +8,7 @@ namespace Jallador.SceneGraph.UI
     /// Makes the controller state of a <see cref="LocalControllerBinding"/> ("DefaultMouse": a
     /// <see cref="Mouse"/>, "DefaultKeyboard": a <see cref="Keyboard"/>), binds it to the control
     /// of the render task's view and puts it into the environment map; the state manager resets
-    /// what it accumulates each cycle.
+    /// what it accumulates each cycle. Only a <see cref="ControllableRenderTask"/> has these bindings.
     /// </summary>
     [Rule(typeof(LocalControllerBinding))]
     public class LocalControllerBindingRule : IRule
@@ -17,9 +17,8 @@ namespace Jallador.SceneGraph.UI
 
         public LocalControllerBindingRule(LocalControllerBinding instance, AbstractTraversal traversal)
         {
-            var task = traversal.EnvironmentMap.GetRenderTask();
-            var view = task as ControllableRenderTask;
-            var control = (view != null ? view.RenderView.RenderControl : task.RenderTarget) as System.Windows.Forms.Control;
+            var task = (ControllableRenderTask)traversal.EnvironmentMap.GetRenderTask();
+            var control = task.RenderView.RenderControl as System.Windows.Forms.Control;
             IState state;
             if (instance.Target == "DefaultMouse")
             {

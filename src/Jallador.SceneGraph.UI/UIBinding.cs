@@ -4,9 +4,8 @@ namespace Jallador.SceneGraph.UI
 {
     /// <summary>
     /// Binds the state named <see cref="TargetName"/> in the environment map to a WinForms control
-    /// through a binder of <see cref="BinderType"/>: the control is the property
-    /// <see cref="ControlsName"/> of the environment object <see cref="FormsName"/>, or, without a
-    /// form name, a new control of the state type, shown in its own window.
+    /// through a binder of <see cref="BinderType"/>: a new control of the state type, shown in its
+    /// own window (<see cref="FormsName"/> and <see cref="ControlsName"/> are null).
     /// </summary>
     public class UIBinding : Instance
     {

@@ -5,8 +5,8 @@ using Jallador.Control;
 namespace Jallador.SceneGraph.UI
 {
     /// <summary>
-    /// Initialises the binder of a <see cref="UIBinding"/> once and transfers the state out to the
-    /// control in every traversal.
+    /// Initialises the binder of a <see cref="UIBinding"/> once, on a new control in its own window,
+    /// and transfers the state out to the control in every traversal.
     /// </summary>
     [Rule(typeof(UIBinding))]
     public class UIBindingRule : IRule
@@ -17,20 +17,8 @@ namespace Jallador.SceneGraph.UI
         public UIBindingRule(UIBinding instance, AbstractTraversal traversal)
         {
             var state = traversal.EnvironmentMap.Get<IState>(instance.TargetName);
-            m_binder = CreateBinder(instance);
-            if (instance.FormsName != null)
-                m_binder.Init(state, traversal.EnvironmentMap[instance.FormsName], instance.ControlsName);
-            else
-                m_binder.Init(state, CreateControl(instance, out m_window));
-        }
-
-        /// <summary>
-        /// The binder of the binding's type (or the one registered for its state type).
-        /// </summary>
-        internal static IUserInterfaceStateBinder CreateBinder(UIBinding binding)
-        {
-            if (binding.BinderType == null) return WinFormsBinderManager.Singleton.CreateMatchingBinder(binding.StateType);
-            return (IUserInterfaceStateBinder)Activator.CreateInstance(binding.BinderType);
+            m_binder = (IUserInterfaceStateBinder)Activator.CreateInstance(instance.BinderType);
+            m_binder.Init(state, CreateControl(instance, out m_window));
         }
 
         /// <summary>
@@ -55,7 +43,7 @@ namespace Jallador.SceneGraph.UI
 
         public bool DisposeAndRemove(DisposeAndRemoveTraversal t)
         {
-            if (m_window != null) m_window.Dispose();
+            m_window.Dispose();
             return true;
         }
     }

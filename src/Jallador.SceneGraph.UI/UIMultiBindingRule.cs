@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
@@ -24,13 +25,9 @@ namespace Jallador.SceneGraph.UI
             var binding = instance.UIBinding;
             m_selection = traversal.EnvironmentMap.Get<ListSelection<string>>(instance.ListSelection);
             m_prefix = binding.TargetName + ".";
-            m_binder = (IUserInterfaceMultiStateBinder)UIBindingRule.CreateBinder(binding);
+            m_binder = (IUserInterfaceMultiStateBinder)Activator.CreateInstance(binding.BinderType);
             m_generation = m_selection.Generation;
-            var states = States(traversal.EnvironmentMap);
-            if (binding.FormsName != null)
-                m_binder.Init(states, m_selection, traversal.EnvironmentMap[binding.FormsName], binding.ControlsName);
-            else
-                m_binder.Init(states, m_selection, UIBindingRule.CreateControl(binding, out m_window));
+            m_binder.Init(States(traversal.EnvironmentMap), m_selection, UIBindingRule.CreateControl(binding, out m_window));
         }
 
         private Dictionary<string, IState> States(EnvironmentMap map)
@@ -53,7 +50,7 @@ namespace Jallador.SceneGraph.UI
 
         public bool DisposeAndRemove(DisposeAndRemoveTraversal t)
         {
-            if (m_window != null) m_window.Dispose();
+            m_window.Dispose();
             return true;
         }
     }

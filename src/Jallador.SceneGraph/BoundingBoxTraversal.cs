@@ -18,25 +18,22 @@ namespace Jallador.SceneGraph
 
         public override Box3d CombineResults(Box3d left, Box3d right)
         {
-            foreach (var corner in Corners(right)) left.ExtendBy(corner);
+            if (right.Min.X <= right.Max.X)
+            {
+                left.ExtendBy(right.Min);
+                left.ExtendBy(right.Max);
+            }
             return left;
         }
 
         private Box3d ToWorld(Box3d box)
         {
+            if (box.Min.X > box.Max.X) return box;
             var world = Box3d.Invalid;
             var toWorld = State.TrafoStack.Peek().Forward;
-            foreach (var corner in Corners(box)) world.ExtendBy(toWorld.TransformPos(corner));
-            return world;
-        }
-
-        private static V3d[] Corners(Box3d box)
-        {
-            if (box.Min.X > box.Max.X) return new V3d[0];
-            var corners = new V3d[8];
             for (int i = 0; i < 8; i++)
-                corners[i] = new V3d((i & 1) == 0 ? box.Min.X : box.Max.X, (i & 2) == 0 ? box.Min.Y : box.Max.Y, (i & 4) == 0 ? box.Min.Z : box.Max.Z);
-            return corners;
+                world.ExtendBy(toWorld.TransformPos(new V3d((i & 1) == 0 ? box.Min.X : box.Max.X, (i & 2) == 0 ? box.Min.Y : box.Max.Y, (i & 4) == 0 ? box.Min.Z : box.Max.Z)));
+            return world;
         }
     }
 

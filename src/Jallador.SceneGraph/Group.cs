@@ -17,11 +17,6 @@ namespace Jallador.SceneGraph
             m_children = children;
         }
 
-        public IEnumerable<ISg> Children
-        {
-            get { return m_children; }
-        }
-
         public IEnumerable<INode> SubNodes
         {
             get { return m_children.Where(c => c != null).Cast<INode>(); }

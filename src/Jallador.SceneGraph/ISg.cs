@@ -22,8 +22,6 @@ namespace Jallador.SceneGraph
     /// </summary>
     public interface IInstance
     {
-        string InstanceName { get; set; }
-        Jallador.Runtime.Symbol InstanceNameAsSymbol { get; }
     }
 
     /// <summary>

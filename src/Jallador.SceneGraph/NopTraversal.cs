@@ -1,22 +1,19 @@
-using System;
-
 namespace Jallador.SceneGraph
 {
     /// <summary>
-    /// A rule or node that takes part in the nop traversal.
+    /// What the nop traversal calls: nothing implements it, the traversal only creates and updates rules.
     /// </summary>
     public interface INop
     {
-        bool Nop(NopTraversal traversal);
     }
 
     /// <summary>
-    /// A traversal that only creates and updates rules (and calls the rules that are <see cref="INop"/>).
+    /// A traversal that only creates and updates rules.
     /// </summary>
     public class NopTraversal : NoTrafoStackTraversal<INop, NopTraversal, bool>
     {
         public NopTraversal(TraversalState state)
-            : base(state, (it, t) => it.Nop(t))
+            : base(state, (it, t) => true)
         { }
     }
 

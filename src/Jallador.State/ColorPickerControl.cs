@@ -11,7 +11,7 @@ namespace Jallador.State
     /// </summary>
     public class ColorPickerControl : UserControl
     {
-        private C4b m_color = C4b.Black;
+        private C4b m_color;
 
         /// <summary>
         /// Raised when the user has picked a colour.

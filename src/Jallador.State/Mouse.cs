@@ -6,8 +6,8 @@ namespace Jallador.State
 {
     /// <summary>
     /// The state of a mouse over a control: buttons, position and the wheel turned since the last
-    /// frame. Every change counts up the generation and raises Changed; clicks, enter, hover and leave
-    /// are raised as events from <see cref="StateManager.CQ"/>, like the events of <see cref="Keyboard"/>.
+    /// frame. Every change, and every click, enter, hover and leave, counts up the generation and
+    /// raises Changed.
     /// </summary>
     public class Mouse : IStateWithAccumulation, IState, IGenerational
     {
@@ -16,37 +16,30 @@ namespace Jallador.State
         V2i m_position;
         int m_wheel;
 
-        /// <summary>Raised from <see cref="StateManager.CQ"/> after the matching Signal call.</summary>
-        public event EventHandler<MouseArgs> Click;
-        public event EventHandler<MouseArgs> DoubleClick;
-        public event EventHandler<MouseArgs> Enter;
-        public event EventHandler<MouseArgs> Hover;
-        public event EventHandler<MouseArgs> Leave;
-
-        /// <summary>Queues the Click event of the button.</summary>
+        /// <summary>A click of the button: a change.</summary>
         public void SignalClick(MouseButton button)
         {
-            Signal(Click, button);
+            Update();
         }
 
         public void SignalDoubleClick(MouseButton button)
         {
-            Signal(DoubleClick, button);
+            Update();
         }
 
         public void SignalEnter()
         {
-            Signal(Enter, MouseButton.Undefined);
+            Update();
         }
 
         public void SignalHover()
         {
-            Signal(Hover, MouseButton.Undefined);
+            Update();
         }
 
         public void SignalLeave()
         {
-            Signal(Leave, MouseButton.Undefined);
+            Update();
         }
 
         /// <summary>Whether the button is down.</summary>
@@ -84,16 +77,6 @@ namespace Jallador.State
         {
             get { return m_wheel; }
             set { if (m_wheel != value) { m_wheel = value; Update(); } }
-        }
-
-        void Signal(EventHandler<MouseArgs> eh, MouseButton button)
-        {
-            if (eh != null)
-            {
-                var args = new MouseArgs { Mouse = this, Button = button };
-                StateManager.CQ.Enqueue(s => eh(this, args));
-            }
-            Update();
         }
 
         void Update()

@@ -13,13 +13,6 @@ namespace Jallador.State
         private int m_generation;
 
         /// <summary>
-        /// A state holding default(T).
-        /// </summary>
-        public ValueState()
-        {
-        }
-
-        /// <summary>
         /// The value; setting a different one counts up the generation and raises Changed.
         /// </summary>
         public T Value

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace Jallador.Store
 {
     /// <summary>
@@ -7,9 +5,5 @@ namespace Jallador.Store
     /// </summary>
     public interface IForeignKeys
     {
-        /// <summary>
-        /// The stored objects this one refers to.
-        /// </summary>
-        IEnumerable<LazyRef> ForeignKeys { get; }
     }
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace Jallador.Store
 {
     /// <summary>
@@ -7,9 +5,5 @@ namespace Jallador.Store
     /// </summary>
     public interface IPrimaryKey
     {
-        /// <summary>
-        /// The key of the object in its store.
-        /// </summary>
-        Guid PrimaryKey { get; }
     }
 }

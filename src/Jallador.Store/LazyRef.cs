@@ -3,13 +3,13 @@ using System;
 namespace Jallador.Store
 {
     /// <summary>
-    /// A typed reference to a stored object, loaded only when asked for.
+    /// A typed reference to a stored object (the function that would load it is not kept: nothing
+    /// loads through the reference).
     /// </summary>
     public class LazyRef
     {
         private Guid m_primaryKey;
         private Type m_type;
-        private Func<IPrimaryKey> m_load;
 
         /// <summary>
         /// A reference to the object of the given type and key, loaded by the given function.
@@ -18,7 +18,6 @@ namespace Jallador.Store
         {
             m_primaryKey = primaryKey;
             m_type = type;
-            m_load = load;
         }
 
         /// <summary>
@@ -35,14 +34,6 @@ namespace Jallador.Store
         public Type Type
         {
             get { return m_type; }
-        }
-
-        /// <summary>
-        /// The referenced object, loaded now (null if it cannot be loaded).
-        /// </summary>
-        public IPrimaryKey Value
-        {
-            get { return m_load(); }
         }
     }
 }

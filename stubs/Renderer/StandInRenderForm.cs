@@ -10,7 +10,6 @@ namespace Jallador.Rendering.StandIn
     public class StandInRenderForm : Form, IRenderView, IRenderTarget, IRenderForm
     {
         private IRenderTarget m_target;
-        private C4f m_backgroundColor = new C4f(0, 0, 0, 1);
 
         /// <summary>
         /// A window showing itself, or the given render target when there is one.
@@ -19,15 +18,10 @@ namespace Jallador.Rendering.StandIn
         {
             ClientSize = new System.Drawing.Size(width, height);
             Text = title;
-            BackColor = System.Drawing.Color.Black;
             m_target = target;
         }
 
         #region IRenderView
-
-        public void Begin() { }
-
-        public void End() { }
 
         public object RenderControl { get { return this; } }
 
@@ -39,18 +33,7 @@ namespace Jallador.Rendering.StandIn
             Invalidate();
         }
 
-        public void SetFullscreen(bool fullscreen, V2i resolution) { throw new NotSupportedException(); }
-
         public IRenderTarget RenderTarget { get { return m_target ?? this; } }
-
-        public event EventHandler OnChangedSize;
-
-        protected override void OnResize(EventArgs e)
-        {
-            base.OnResize(e);
-            if (OnChangedSize != null) OnChangedSize(this, e);
-            if (RenderingRequired != null) RenderingRequired(this, e);
-        }
 
         #endregion
 
@@ -85,12 +68,7 @@ namespace Jallador.Rendering.StandIn
         /// </summary>
         public C4f BackgroundColor
         {
-            get { return m_backgroundColor; }
-            set
-            {
-                m_backgroundColor = value;
-                BackColor = System.Drawing.Color.FromArgb(255, value.ToColor());
-            }
+            set { BackColor = System.Drawing.Color.FromArgb(255, value.ToColor()); }
         }
 
         #endregion
@@ -98,6 +76,12 @@ namespace Jallador.Rendering.StandIn
         #region IRenderForm
 
         public event EventHandler RenderingRequired;
+
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            if (RenderingRequired != null) RenderingRequired(this, e);
+        }
 
         public void PreRender() { }
 

@@ -14,7 +14,6 @@ namespace Jallador.Rendering.StandIn
         {
             m_width = width;
             m_height = height;
-            BackgroundColor = new C4f(0, 0, 0, 1);
         }
 
         public int Width { get { return m_width; } }
@@ -29,7 +28,10 @@ namespace Jallador.Rendering.StandIn
 
         public C4f BackgroundColor { get; set; }
 
-        public bool CopyToImage { get; set; }
+        /// <summary>
+        /// Nothing to copy: <see cref="Image"/> is made when asked for.
+        /// </summary>
+        public bool CopyToImage { set { } }
 
         /// <summary>
         /// The rendered frame: the clear colour.

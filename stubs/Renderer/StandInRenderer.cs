@@ -17,8 +17,6 @@ namespace Jallador.Rendering.StandIn
 
         public StandInRenderer(RendererInitProperties properties)
         {
-            FillMode = FillMode.Fill;
-            CullMode = CullMode.None;
         }
 
         #region Statistics
@@ -33,7 +31,10 @@ namespace Jallador.Rendering.StandIn
 
         public void RemoveMemoryPressure(Guid guid) { throw new NotSupportedException(); }
 
-        public string RendererMemoryStatistics { get { throw new NotSupportedException(); } }
+        /// <summary>
+        /// The renderer keeps no resources, so it uses no memory of its own.
+        /// </summary>
+        public string RendererMemoryStatistics { get { return "renderer memory: 0 bytes (the stand-in renderer keeps no resources)"; } }
 
         #endregion
 
@@ -54,10 +55,7 @@ namespace Jallador.Rendering.StandIn
             return form;
         }
 
-        public IRenderView CreateFullscreenRenderForm(int width, int height, string title)
-        {
-            return CreateFullscreenRenderForm(width, height, title, null);
-        }
+        public IRenderView CreateFullscreenRenderForm(int width, int height, string title) { throw new NotSupportedException(); }
 
         /// <summary>
         /// Opens a maximised window without border (the display mode is not changed).
@@ -99,7 +97,7 @@ namespace Jallador.Rendering.StandIn
         public ISurface CreateSurface(string surfaceIdentifier, CustomShaderSource customShaderSource, string surfaceSource,
             Dictionary<string, string> shaderIncludeCandidates, IRenderingResourceManager resourceManager)
         {
-            return new StandInSurface(surfaceIdentifier);
+            return new StandInSurface();
         }
 
         public void RemoveSurface(string surfaceIdentifier) { throw new NotSupportedException(); }
@@ -132,10 +130,7 @@ namespace Jallador.Rendering.StandIn
 
         #region Draw calls
 
-        public void DrawPrimitives(GeometryMode mode, object bufferDeclaration, bool isIndexed)
-        {
-            if (RendererStatisticsEnabled) m_statistics.DrawCallCountInc();
-        }
+        public void DrawPrimitives(GeometryMode mode, object bufferDeclaration, bool isIndexed) { throw new NotSupportedException(); }
 
         public void DrawPrimitives(GeometryMode mode, object bufferDeclaration, int elementOffset, int primitivesCount, bool isIndexed)
         {
@@ -178,15 +173,15 @@ namespace Jallador.Rendering.StandIn
 
         public CullMode CullMode { get; set; }
 
-        public BlendMode BlendMode { get; set; }
+        public BlendMode BlendMode { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
 
-        public AlphaTestMode AlphaTestMode { get; set; }
+        public AlphaTestMode AlphaTestMode { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
 
-        public StencilTestMode StencilTestMode { get; set; }
+        public StencilTestMode StencilTestMode { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
 
-        public DepthTestMode DepthTestMode { get; set; }
+        public DepthTestMode DepthTestMode { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
 
-        public bool PointSpriteEnabled { get; set; }
+        public bool PointSpriteEnabled { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
 
         public bool ForceImmediateRendering { get; set; }
 
@@ -196,10 +191,10 @@ namespace Jallador.Rendering.StandIn
 
         #region Events
 
-        public event EventHandler DeviceChanged;
-        public event EventHandler DeviceReset;
-        public event EventHandler DeviceDisposing;
-        public event EventHandler DeviceLost;
+        public event EventHandler DeviceChanged { add { throw new NotSupportedException(); } remove { throw new NotSupportedException(); } }
+        public event EventHandler DeviceReset { add { throw new NotSupportedException(); } remove { throw new NotSupportedException(); } }
+        public event EventHandler DeviceDisposing { add { throw new NotSupportedException(); } remove { throw new NotSupportedException(); } }
+        public event EventHandler DeviceLost { add { throw new NotSupportedException(); } remove { throw new NotSupportedException(); } }
 
         #endregion
 
@@ -212,9 +207,9 @@ namespace Jallador.Rendering.StandIn
 
         #endregion
 
-        public EmptyTexture ExperimentalEmptyTexture { get; set; }
+        public EmptyTexture ExperimentalEmptyTexture { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
 
-        public void Shutdown() { }
+        public void Shutdown() { throw new NotSupportedException(); }
 
         public void Dispose() { }
     }

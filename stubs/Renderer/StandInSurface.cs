@@ -7,44 +7,38 @@ namespace Jallador.Rendering.StandIn
 {
     public class StandInSurface : ISurface
     {
-        private string m_identifier;
-        private ISurface m_bound;
+        private bool m_bound;
 
-        public StandInSurface(string identifier)
-        {
-            m_identifier = identifier;
-        }
+        public string Identifier { get { throw new NotSupportedException(); } }
 
-        public string Identifier { get { return m_identifier; } }
+        public Symbol IdentifierAsSymbol { get { throw new NotSupportedException(); } }
 
-        public Symbol IdentifierAsSymbol { get { return Symbol.Create(m_identifier); } }
-
-        public string Name { get { return m_identifier; } }
+        public string Name { get { throw new NotSupportedException(); } }
 
         public int Passes { get { return 1; } }
 
-        public List<ISurfaceParamUniform> UniformParameters { get { return new List<ISurfaceParamUniform>(); } }
+        public List<ISurfaceParamUniform> UniformParameters { get { throw new NotSupportedException(); } }
 
         public ISurfaceParamUniform GetUniformParameter(string semantic) { throw new NotSupportedException(); }
 
-        public List<ISurfaceParamVarying> VaryingParameters(int pass) { return new List<ISurfaceParamVarying>(); }
+        public List<ISurfaceParamVarying> VaryingParameters(int pass) { throw new NotSupportedException(); }
 
         public ISurfaceParamVarying GetVaryingParameter(string semantic, int pass) { throw new NotSupportedException(); }
 
-        public void Bind() { m_bound = this; }
+        public void Bind() { m_bound = true; }
 
-        public void Unbind() { m_bound = null; }
+        public void Unbind() { m_bound = false; }
 
         public void BeginPass(int pass, RenderTargetsMap renderTargets)
         {
-            if (m_bound == null || pass < 0 || pass >= Passes) throw new InvalidOperationException("pass " + pass + " of an unbound or one-pass surface");
+            if (!m_bound || pass != 0) throw new InvalidOperationException("pass " + pass + " of an unbound or one-pass surface");
         }
 
         public void EndPass() { }
 
-        public ISurface CurrentlyBound { get { return m_bound; } }
+        public ISurface CurrentlyBound { get { throw new NotSupportedException(); } }
 
-        public ISurfaceGroup Parent { get { return null; } }
+        public ISurfaceGroup Parent { get { throw new NotSupportedException(); } }
 
         public void Dispose() { }
     }

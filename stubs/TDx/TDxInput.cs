@@ -1,7 +1,7 @@
 // Stand-in for the 3Dconnexion TDxInput COM interop assembly (TDx.TDxInput), which needs the
 // 3Dconnexion driver. No 3D mouse is present here: creating a DeviceClass fails as the COM class
-// does on a machine without the driver, unless DeviceClass.Attached says a device is plugged in
-// (then its sensor reports no motion).
+// does on a machine without the driver.
+using System;
 using System.Runtime.InteropServices;
 
 namespace TDx.TDxInput
@@ -29,46 +29,35 @@ namespace TDx.TDxInput
     {
     }
 
-    public class Vector3D
+    public interface Vector3D
     {
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Z { get; set; }
+        double X { get; }
+        double Y { get; }
+        double Z { get; }
     }
 
-    public class AngleAxis
+    public interface AngleAxis
     {
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Z { get; set; }
-        public double Angle { get; set; }
+        double X { get; }
+        double Y { get; }
+        double Z { get; }
+        double Angle { get; }
     }
 
-    /// <summary>The COM class of the device.</summary>
-    public class DeviceClass : Device, Sensor, Keyboard
+    /// <summary>The COM class of the device; there is none here.</summary>
+    public class DeviceClass : Device
     {
-        /// <summary>Whether a device is plugged in (false: there is none here).</summary>
-        public static bool Attached = false;
-
         public DeviceClass()
         {
-            if (!Attached) throw new COMException("Class not registered (no 3Dconnexion driver)", unchecked((int)0x80040154));
-            Translation = new Vector3D();
-            Rotation = new AngleAxis();
+            throw new COMException("Class not registered (no 3Dconnexion driver)", unchecked((int)0x80040154));
         }
 
-        public void Connect() { }
+        public void Connect() { throw new NotSupportedException(); }
 
-        public void Disconnect() { }
+        public void Disconnect() { throw new NotSupportedException(); }
 
-        public Sensor Sensor { get { return this; } }
+        public Sensor Sensor { get { throw new NotSupportedException(); } }
 
-        public Keyboard Keyboard { get { return this; } }
-
-        public double Period { get { return 1.0; } }
-
-        public Vector3D Translation { get; private set; }
-
-        public AngleAxis Rotation { get; private set; }
+        public Keyboard Keyboard { get { throw new NotSupportedException(); } }
     }
 }
