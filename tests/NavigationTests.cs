@@ -81,8 +81,9 @@ namespace Jallador.Tests
 
             Assert.False(Kernel.EventTable[Jallador.Runtime.Keys.A, id].IsOn);
             Assert.False(Kernel.EventTable[MouseEvents.Left, id].IsOn);
-            Assert.Equal(new[] { "Key.A", "Key.Press", "Mouse.Left", "Mouse.Left", "Mouse.LeftClick", "Mouse.Wheel", "Key.A" },
-                events.Select(e => e.Description.Name));
+            var a = KeyEvents.Get(Jallador.Runtime.Keys.A);
+            Assert.Equal(new EventDescription[] { a, KeyEvents.KeyPress, MouseEvents.Left, MouseEvents.Left, MouseEvents.LeftClick, MouseEvents.Wheel, a },
+                events.Select(e => e.Description));
             Assert.Equal('a', ((IEvent<char>)events[1]).Args);
             Assert.Equal(new V2i(3, 4), ((IEvent<V2i>)events[2]).Args);
             var click = ((IEvent<MouseEvents.ClickArgs>)events[4]).Args;
@@ -95,8 +96,8 @@ namespace Jallador.Tests
         public void LostFocusEndsHeldKeysAndTheMenuKeyIsSuppressedByDefault()
         {
             var id = Guid.NewGuid();
-            var ends = new List<string>();
-            using (Kernel.EQ.Subscribe(e => { var b = e as IBeginEndEvent; if (e.Sender == id && (b == null || !b.IsBegin)) ends.Add(e.Description.Name); }))
+            var ends = new List<EventDescription>();
+            using (Kernel.EQ.Subscribe(e => { var b = e as IBeginEndEvent; if (e.Sender == id && (b == null || !b.IsBegin)) ends.Add(e.Description); }))
             {
                 var panel = new InputPanel();
                 panel.AttachToKernelEQ(id);
@@ -104,7 +105,8 @@ namespace Jallador.Tests
                 Assert.True(panel.Key(Keys.Menu, true).SuppressKeyPress);
                 panel.LoseFocus();
                 Assert.False(Kernel.EventTable[Jallador.Runtime.Keys.B, id].IsOn);
-                Assert.Equal(new[] { "Key.B", "Key.Menu", "WinFormEventConverter.LostFocus" }, ends.OrderBy(n => n));
+                Assert.Equal(3, ends.Count);
+                Assert.True(new HashSet<EventDescription>(ends).SetEquals(new[] { KeyEvents.Get(Jallador.Runtime.Keys.B), KeyEvents.Get(Jallador.Runtime.Keys.Menu), WinFormEventConverter.Events.LostFocus }));
 
                 var plain = new InputPanel();
                 plain.AttachToKernelEQ(id = Guid.NewGuid(), 0);     // no flags

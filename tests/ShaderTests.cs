@@ -11,13 +11,7 @@ namespace Jallador.Tests
 {
     public class ShaderTests : IDisposable
     {
-        static readonly string s_workDir = Path.Combine(Path.GetTempPath(), "jallador-work-" + Guid.NewGuid().ToString("N"));
-        static readonly string s_debugDir = Path.Combine(s_workDir, "ShaderDebug");
-
-        static ShaderTests()
-        {
-            WorkDir.Name = s_workDir;   // read once, by the debug provider's first use
-        }
+        static readonly string s_debugDir = Path.Combine(WorkDir.Name, "ShaderDebug");   // WorkDir.Name: the current directory
 
         public ShaderTests()
         {
@@ -29,7 +23,7 @@ namespace Jallador.Tests
 
         public void Dispose()
         {
-            Directory.Delete(s_workDir, true);
+            Directory.Delete(s_debugDir, true);
         }
 
         [Fact]

@@ -1,11 +1,9 @@
-using System;
-
 namespace Jallador.Math
 {
     /// <summary>
     /// An RGBA colour of bytes.
     /// </summary>
-    public struct C4b : IEquatable<C4b>
+    public struct C4b
     {
         /// <summary>Channels.</summary>
         public byte R, G, B, A;
@@ -25,16 +23,7 @@ namespace Jallador.Math
         /// <summary>Opaque black.</summary>
         public static readonly C4b Black = new C4b(0, 0, 0, 255);
 
-        #region Equality, text
-
-        /// <summary>Value equality.</summary>
-        public bool Equals(C4b o) { return R == o.R && G == o.G && B == o.B && A == o.A; }
-
-        /// <summary>Value equality.</summary>
-        public override bool Equals(object obj) { return obj is C4b && Equals((C4b)obj); }
-
-        /// <summary>Hash of the channels.</summary>
-        public override int GetHashCode() { return (R << 24) | (G << 16) | (B << 8) | A; }
+        #region Text
 
         /// <summary>"[r, g, b, a]", read back by <see cref="Parse"/>.</summary>
         public override string ToString() { return Fun.Format(R, G, B, A); }

@@ -1,27 +1,10 @@
 namespace Jallador.Math
 {
     /// <summary>
-    /// A viewing frustum.
+    /// A viewing frustum. Only named (001 CameraFrustumHelper implements it); no member is called through it.
     /// </summary>
     public interface IFrustum3d
     {
-        /// <summary>The eye point.</summary>
-        V3d Apex { get; }
-
-        /// <summary>The viewing direction.</summary>
-        V3d Axis { get; }
-
-        /// <summary>Distance of the near plane from the apex.</summary>
-        double NearPlaneDist { get; }
-
-        /// <summary>Distance of the far plane from the apex.</summary>
-        double FarPlaneDist { get; }
-
-        /// <summary>The outward normal of a side.</summary>
-        V3d GetNormal(FrustumSide side);
-
-        /// <summary>The eight corners: near plane, then far plane.</summary>
-        V3d[] GetCorners();
     }
 
     /// <summary>

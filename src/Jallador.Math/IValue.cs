@@ -5,7 +5,5 @@ namespace Jallador.Math
     /// </summary>
     public interface IValue<T> : IGettableValue<T>
     {
-        /// <summary>The current value.</summary>
-        new T Val { get; set; }
     }
 }

@@ -1,11 +1,9 @@
 namespace Jallador.Math
 {
     /// <summary>
-    /// A 4D vector of floats (vertex data).
+    /// Only named (004 BufferInfo lists it as a vertex type); no member is used.
     /// </summary>
     public struct V4f
     {
-        /// <summary>Coordinates.</summary>
-        public float X, Y, Z, W;
     }
 }

@@ -49,14 +49,6 @@ namespace Jallador.Runtime
         #endregion
 
         /// <summary>
-        /// Reads the next value, of whatever type it was written with.
-        /// </summary>
-        public void Code(ref object value)
-        {
-            value = Read();
-        }
-
-        /// <summary>
         /// Releases the reader; the stream stays open.
         /// </summary>
         public void Dispose()

@@ -3,30 +3,20 @@ using System;
 namespace Jallador.Runtime
 {
     /// <summary>
-    /// A kind of event, identified by its name; <see cref="Create"/> makes an occurrence.
+    /// A kind of event, identified by the instance; <see cref="Create"/> makes an occurrence.
     /// </summary>
     public class EventDescription
     {
-        private string m_name;
-
+        /// <summary>
+        /// A new kind of event; the name only labels it in the code and is not kept.
+        /// </summary>
         public EventDescription(string name)
         {
-            m_name = name;
-        }
-
-        public string Name
-        {
-            get { return m_name; }
         }
 
         public IEvent Create(Guid sender = default(Guid))
         {
             return new Event<object>(this, null, sender);
-        }
-
-        public override string ToString()
-        {
-            return m_name;
         }
     }
 

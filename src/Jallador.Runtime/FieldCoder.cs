@@ -7,20 +7,15 @@ namespace Jallador.Runtime
     /// </summary>
     public class FieldCoder
     {
-        private int m_order;
-        private string m_name;
         private Action<ICoder, object> m_code;
 
+        /// <summary>
+        /// The coder of a field; order and name are not kept (coders run in enumeration order).
+        /// </summary>
         public FieldCoder(int order, string name, Action<ICoder, object> code)
         {
-            m_order = order;
-            m_name = name;
             m_code = code;
         }
-
-        public int Order { get { return m_order; } }
-
-        public string Name { get { return m_name; } }
 
         /// <summary>
         /// Codes the field of the given object.

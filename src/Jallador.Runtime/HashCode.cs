@@ -17,7 +17,7 @@ namespace Jallador.Runtime
         /// </summary>
         public static int GetCombined(int a, int b)
         {
-            return unchecked((17 * 31 + a) * 31 + b);
+            return Combine(a, b);
         }
 
         /// <summary>

@@ -10,10 +10,6 @@ namespace Jallador.Runtime
     {
         private List<IObserver<T>> m_observers = new List<IObserver<T>>();
 
-        public ObservableDeprecated()
-        {
-        }
-
         /// <summary>
         /// Hands the value to every observer.
         /// </summary>

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace Jallador.Runtime
 {
     /// <summary>
-    /// An interned string: one instance, with a unique id, per distinct string, so that
-    /// symbols compare by reference and hash by their id.
+    /// An interned string: one instance, with a unique id (<see cref="HashCode"/>), per distinct
+    /// string, so that symbols compare by reference.
     /// </summary>
     public sealed class Symbol
     {
@@ -40,11 +40,6 @@ namespace Jallador.Runtime
         public int HashCode
         {
             get { return m_id; }
-        }
-
-        public override int GetHashCode()
-        {
-            return m_id;
         }
 
         public override string ToString()

@@ -21,7 +21,6 @@ namespace Jallador.Runtime
         private static readonly Dictionary<Type, TypeInfo> s_registry = new Dictionary<Type, TypeInfo>();
 
         private readonly Type m_type;
-        private readonly Option m_option;
         private readonly Func<object> m_factory;
 
         /// <summary>
@@ -30,7 +29,6 @@ namespace Jallador.Runtime
         public TypeInfo(Type type, Option option, Func<object> factory)
         {
             m_type = type;
-            m_option = option;
             m_factory = factory;
         }
 
@@ -49,7 +47,7 @@ namespace Jallador.Runtime
         {
             TypeInfo info;
             lock (s_registry)
-                return s_registry.TryGetValue(type, out info) && info.m_option == Option.ConstructWithCode ? info.m_factory : null;
+                return s_registry.TryGetValue(type, out info) ? info.m_factory : null;
         }
     }
 }

@@ -3,19 +3,16 @@ using System;
 namespace Jallador.Runtime
 {
     /// <summary>
-    /// The application's working (data) directory; the current directory unless set.
+    /// The application's working (data) directory: the current directory.
     /// </summary>
     public static class WorkDir
     {
-        private static string s_name = Environment.CurrentDirectory;
-
         /// <summary>
-        /// The directory (may be null).
+        /// The directory.
         /// </summary>
         public static string Name
         {
-            get { return s_name; }
-            set { s_name = value; }
+            get { return Environment.CurrentDirectory; }
         }
     }
 }
