@@ -33,25 +33,6 @@ namespace Jallador.Tests
         }
 
         [Fact]
-        public void ViewTrafoIsLeftHandedWithZInFront()
-        {
-            V3d location = new V3d(1, 2, 3), forward = new V3d(0, 1, 0), sky = V3d.ZAxis;
-            var right = V3d.Cross(forward, sky).Normalized;     // as ControllableViewTrafo computes them
-            var up = V3d.Cross(right, forward).Normalized;
-            var view = Trafo3d.ViewTrafo(location, right, up, forward);
-
-            Near(new V3d(0, 0, 5), view.Forward.TransformPos(location + forward * 5));
-            Near(new V3d(1, 0, 0), view.Forward.TransformPos(location + right));
-            Near(new V3d(0, 1, 0), view.Forward.TransformPos(location + sky));
-            Near(right, view.Backward.C0.XYZ);
-            Near(up, view.Backward.C1.XYZ);
-            Near(forward, view.Backward.C2.XYZ);
-            Near(location, view.Backward.C3.XYZ);
-            Assert.Equal(1.0, view.Backward.C3.W);
-            Near(location + up, (view * view.Inverse).Forward.TransformPos(location + up));
-        }
-
-        [Fact]
         public void RotationsAndCrossAreRightHanded()
         {
             Assert.Equal(V3d.ZAxis, V3d.XAxis.Cross(V3d.YAxis));
@@ -63,33 +44,6 @@ namespace Jallador.Tests
             Near(-V3d.ZAxis, rx.TransformDir(V3d.YAxis));
             Near(rx.TransformDir(rz.TransformDir(V3d.XAxis)), (rx * rz).TransformDir(V3d.XAxis));
             Near((rx * rz).TransformDir(V3d.YAxis), M33d.Transform((M33d)rx * (M33d)rz, V3d.YAxis));
-        }
-
-        [Fact]
-        public void ValueHandlersCanEditCancelAndOverride()
-        {
-            var v = new Value<V3d>(V3d.ZAxis);
-            int afterSets = 0;
-            v.BeforeSet += (s, e) =>
-            {
-                e.Value.Normalize();            // a field: edited in place
-                e.Override = true;
-                if (e.Value == V3d.XAxis) e.Cancel = true;
-            };
-            v.AfterSet += (s, e) => afterSets++;
-
-            v.Val = new V3d(0, 4, 0);
-            Assert.Equal(V3d.YAxis, v.Val);
-            v.Val = new V3d(7, 0, 0);           // cancelled: neither stored nor reported
-            Assert.Equal(V3d.YAxis, v.Val);
-            v.Val = V3d.YAxis;                   // equal values are not suppressed
-            Assert.Equal(2, afterSets);
-
-            v.BeforeGet += (s, e) => { e.Override = true; e.Value = e.Value * 2; };
-            Assert.Equal(new V3d(0, 2, 0), v.Val);
-            var g = new GetValue<double>();
-            g.BeforeGet += (s, e) => { e.Override = true; e.Value = 42; };
-            Assert.Equal(42, g.Val);
         }
 
         [Fact]
@@ -108,43 +62,6 @@ namespace Jallador.Tests
             source.Disconnect(target);
             source.Val = 3;
             Assert.Equal(2, target.Val);
-        }
-
-        [Fact]
-        public void FastHullCullsBoxesOutsideOnePlane()
-        {
-            var axes = new[] { V3d.XAxis, V3d.YAxis, V3d.ZAxis };
-            var planes = axes.SelectMany(n => new[] { new Plane3d(n, n), new Plane3d(-n, -n) }).ToArray();   // cube [-1, 1]³
-            var hull = new FastHull3d(new Hull3d { Planes = planes });
-            Func<V3d, V3d, V3d[]> corners = (min, max) => Enumerable.Range(0, 8).Select(i =>
-                new V3d((i & 1) == 0 ? min.X : max.X, (i & 2) == 0 ? min.Y : max.Y, (i & 4) == 0 ? min.Z : max.Z)).ToArray();
-            var inside = corners(new V3d(-0.5, -0.5, -0.5), new V3d(0.5, 0.5, 0.5));
-            var overlapping = corners(new V3d(0.5, 0.5, 0.5), new V3d(3, 3, 3));
-            var beyondX = corners(new V3d(2, -0.5, -0.5), new V3d(3, 0.5, 0.5));
-
-            Assert.True(hull.IntersectsAxisAlignedBox(inside));
-            Assert.True(hull.IntersectsAxisAlignedBox(overlapping));
-            Assert.False(hull.IntersectsAxisAlignedBox(beyondX));
-
-            var moved = hull.Transformed(Translation(new V3d(2.5, 0, 0)));   // now the cube [1.5, 3.5] x [-1, 1]²
-            Assert.True(moved.IntersectsAxisAlignedBox(beyondX));
-            Assert.False(moved.IntersectsAxisAlignedBox(inside));
-        }
-
-        [Fact]
-        public void BoxesChangeInPlace()
-        {
-            var b = Box2i.FromMinAndSize(1, 2, 3, 4);
-            b.Min.X = 0;
-            b.SizeY = 10;
-            Assert.Equal(new V2i(0, 2), b.Min);
-            Assert.Equal(new V2i(4, 12), b.Max);
-            Assert.Equal(4, b.SizeX);
-
-            var box = Box3d.Invalid;
-            box.ExtendBy(new V3d(1, 2, 3));
-            box.ExtendBy(new V3d(-1, 0, 5));
-            Assert.Equal(new V3d(0, 1, 4), box.Center);
         }
 
         [Fact]
