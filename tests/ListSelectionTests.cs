@@ -84,9 +84,18 @@ namespace Jallador.Tests
                 checkBinder.TransferStateOut();
                 Assert.Equal(new[] { "a" }, checks.CheckedItems.Cast<string>());
                 checks.SetItemChecked(2, true);
+                checks.SetItemChecked(0, false);
                 Assert.Equal("c", checkState.SelectedItem);
                 checkBinder.TransferStateOut();
                 Assert.Equal(new[] { "c" }, checks.CheckedItems.Cast<string>());
+                checkState.MultiSelection = true;
+                checkBinder.TransferStateOut();
+                int generation = checkState.Generation;
+                checks.SetItemChecked(0, true);
+                checks.SetItemChecked(2, true);
+                checks.SetItemChecked(0, false);
+                Assert.Equal(new[] { "c" }, checkState.SelectedItems);
+                Assert.Equal(generation + 3, checkState.Generation);
 
                 var radioState = new ListSelection<string>("a", "b", "c");
                 var radioBinder = new ListSelectionRadioButtonsBinder<string>();

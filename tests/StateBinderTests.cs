@@ -17,6 +17,8 @@ namespace Jallador.Tests
     {
         class Picker : ColorPickerControl { public void Pick(C4b c) { OnColorPicked(c); } }
 
+        enum Level { Low = 10, Mid = 20, High = 30 }
+
         class EditorPanel : IUISubControlProvider
         {
             public Dictionary<string, object> Controls = new Dictionary<string, object>();
@@ -99,12 +101,14 @@ namespace Jallador.Tests
         {
             var flags = Two(true, false);
             var check = new CheckBox();
-            new WinFormsCheckBoxBinder(flags, null, check);
+            var flag = new WinFormsCheckBoxBinder(flags, null, check);
             Assert.Equal(CheckState.Indeterminate, check.CheckState);
-            check.Checked = false;
-            Assert.True(flags[0].Value);
-            check.Checked = true;
-            Assert.True(flags[1].Value);
+            Raise(check, "OnClick", EventArgs.Empty);
+            Assert.Equal(new[] { true, true }, flags.Select(s => s.Value));
+            flags[0].Value = false;
+            flag.TransferStateOut();
+            check.CheckState = CheckState.Unchecked;
+            Assert.Equal(new[] { false, false }, flags.Select(s => s.Value));
 
             var sizes = Two(1.5, 1.5);
             var track = new TrackBar();
@@ -113,15 +117,16 @@ namespace Jallador.Tests
             track.Value = 20;
             Assert.Equal(new[] { 2.0, 2.0 }, sizes.Select(s => s.Value));
 
-            var shades = Two(1, 2);
+            var levels = Two(10, 20);
             var combo = new ComboBox();
-            var spec = new FieldSpec(null) { TypeName = typeof(Shade).AssemblyQualifiedName };
-            var choice = new WinFormsDropDownBinder(shades, spec, combo);
+            var spec = new FieldSpec(null) { TypeName = typeof(Level).AssemblyQualifiedName };
+            var choice = new WinFormsDropDownBinder(levels, spec, combo);
             Assert.Equal(-1, combo.SelectedIndex);
-            choice.ReplaceStates(shades, spec);
-            Assert.Equal(new object[] { Shade.Red, Shade.Green, Shade.Blue }, combo.Items.Cast<object>());
             combo.SelectedIndex = 2;
-            Assert.Equal(new[] { 2, 2 }, shades.Select(s => s.Value));
+            Assert.Equal(new[] { 30, 30 }, levels.Select(s => s.Value));
+            choice.ReplaceStates(Two(20, 20), spec);
+            Assert.Equal(new object[] { Level.Low, Level.Mid, Level.High }, combo.Items.Cast<object>());
+            Assert.Equal(Level.Mid, combo.SelectedItem);
         }
 
         [Fact]
@@ -194,11 +199,11 @@ namespace Jallador.Tests
             IBinder binder = new WinFormsCheckBoxBinder(new[] { state }, null, check);
             manager.Add(binder);
             manager.DisconnectAll();
-            check.Checked = true;
+            check.CheckState = CheckState.Checked;
             Assert.False(state.Value);
             manager.ConnectAll();
-            check.Checked = false;
-            check.Checked = true;
+            check.CheckState = CheckState.Unchecked;
+            check.CheckState = CheckState.Checked;
             Assert.True(state.Value);
             state.Value = false;
             manager.TransferStateOutForAllBinders();
@@ -227,7 +232,7 @@ namespace Jallador.Tests
             var now = new EditorPanel { SyncImmediately = true, Controls = { { "Count", count }, { "On", on } } };
             var binders = DefaultBinders.CreateBindersForEditableInstanceAndCustomControl(editables, spec, now);
             count.Value = 5;
-            on.Checked = true;
+            on.CheckState = CheckState.Checked;
             Assert.True(parts.All(p => p.Count == 5 && p.On));
 
             var later = new EditorPanel { Controls = { { "Count", new NumericUpDown() } } };

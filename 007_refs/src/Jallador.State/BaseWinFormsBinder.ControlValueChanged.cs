@@ -7,12 +7,12 @@ namespace Jallador.State
     {
         /// <summary>
         /// Writes the value of the control into every state and raises Changed; a control still showing
-        /// the undefined value of differing states writes nothing.
+        /// the undefined value of differing states writes nothing, if the binder has an undefined state.
         /// </summary>
         protected void ControlValueChanged()
         {
             var value = ControlValue;
-            if (m_isUndefined && Equals(value, UndefinedValue)) return;
+            if (HasUndefinedState && m_isUndefined && Equals(value, UndefinedValue)) return;
 
             foreach (var state in m_states) m_setter(state, value);
             m_generations = m_states.AllGenerations().ToList();

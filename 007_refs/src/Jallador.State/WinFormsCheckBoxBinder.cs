@@ -70,7 +70,7 @@ namespace Jallador.State
         {
             if (!m_connected)
             {
-                m_checkBox.CheckedChanged += OnCheckedChanged;
+                m_checkBox.CheckStateChanged += OnCheckedChanged;
                 m_connected = true;
             }
         }
@@ -79,7 +79,7 @@ namespace Jallador.State
         {
             if (m_connected)
             {
-                m_checkBox.CheckedChanged -= OnCheckedChanged;
+                m_checkBox.CheckStateChanged -= OnCheckedChanged;
                 m_connected = false;
             }
         }

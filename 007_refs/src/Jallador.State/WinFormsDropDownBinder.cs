@@ -45,7 +45,7 @@ namespace Jallador.State
 
         public override int ControlValue
         {
-            get { return m_combox.SelectedIndex; }
+            get { return Convert.ToInt32(m_combox.SelectedItem ?? UndefinedValue); }
         }
 
         public override void SetControlValue(int val, bool isUndefined)
@@ -56,7 +56,7 @@ namespace Jallador.State
                 return; 
             }
 
-            m_combox.SelectedIndex = val;
+            m_combox.SelectedItem = Enum.ToObject(Type.GetType(m_spec.TypeName), val);
         }
 
         public override bool HasUndefinedState

@@ -47,17 +47,17 @@ namespace Jallador.Control
 
         void OnItemCheckChanged(object sender, ItemCheckEventArgs e)
         {
+            var item = (T)m_checkedListBox.Items[e.Index];
             if (m_listSelection.MultiSelection)
             {
-                m_listSelection.SelectedItems.Clear();
-                foreach (T o in m_checkedListBox.CheckedItems)
-                {
-                    m_listSelection.SelectedItems.Add(o);
-                }
+                if (e.NewValue == CheckState.Checked)
+                    m_listSelection.AddSelectedItem(item);
+                else
+                    m_listSelection.RemoveSelectedItem(item);
             }
-            else
+            else if (e.NewValue == CheckState.Checked)
             {
-                m_listSelection.SelectedItem = (T)m_checkedListBox.Items[e.Index];
+                m_listSelection.SelectedItem = item;
             }
         }
 
