@@ -83,6 +83,8 @@ namespace Jallador.Tests
             var loaded = fresh.Load<IPersistentInstance>(a.PrimaryKey);
             Assert.NotSame(a, loaded);
             Assert.Equal("a", ((Node)loaded).Text);
+            Assert.Same(loaded, fresh.Load(typeof(PersistentInstance), a.PrimaryKey));   // the abstract base gets no folder of its own
+            Assert.True(fresh.Exists(typeof(PersistentInstance), a.PrimaryKey));
             fresh.Delete(typeof(Node), a.PrimaryKey);
             Assert.False(fresh.Exists(typeof(Node), a.PrimaryKey));
             Assert.Null(fresh.Load(typeof(Node), a.PrimaryKey));
@@ -215,6 +217,13 @@ namespace Jallador.Tests
             store.Delete(new[] { c.PrimaryKey }.AsEnumerable());
             Assert.Equal(0, store.Count<Node>());
             Assert.False(store.Exists<Node>(a.PrimaryKey));
+            for (int round = 0; round < 8; round++)   // deleting right after saving cancels the pending writes
+            {
+                var many = Enumerable.Range(0, 20).Select(i => new Node("n" + i)).ToArray();
+                store.Save(many);
+                store.Delete(many.Select(n => n.PrimaryKey));
+                Assert.Equal(0, store.Count<Node>());
+            }
         }
 
         [Fact]

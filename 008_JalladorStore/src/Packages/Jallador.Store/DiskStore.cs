@@ -354,7 +354,7 @@ namespace Jallador.Store
                     Report.Line(10, "store: Load<{0}>, can not load directly", type.Name);
                     Report.Line(10, "store: looking for derived types");
 
-                    var derivedTypes = typeof(PersistentInstance).IntoIEnumerable().Concat(Types);
+                    var derivedTypes = Types;
 
                     foreach (var t in derivedTypes)
                     {
@@ -914,10 +914,11 @@ namespace Jallador.Store
             var cancelAction = (IDisposable)null;
             lock (m_lock)
             {
-                if (!m_pendingSaves.ContainsKey(type)) return;
-                m_pendingSaves[type].TryGetValue(pk, out cancelAction);
+                var t = m_pendingSaves.Keys.FirstOrDefault(k => type.IsAssignableFrom(k) && m_pendingSaves[k].ContainsKey(pk));
+                if (t == null) return;
+                m_pendingSaves[t].TryGetValue(pk, out cancelAction);
                 if (cancelAction == null) return;
-                m_pendingSaves[type].Remove(pk);
+                m_pendingSaves[t].Remove(pk);
             }
             cancelAction.Dispose();
         }
