@@ -98,6 +98,7 @@ namespace Jallador.Tests
         public void ViewTrafoStaysOrthonormal()
         {
             var view = new ControllableViewTrafo();
+            Near(view.Right.Val, view.Trafo.Backward.C0.XYZ);   // the default pose: right is -x
             int changes = 0;
             view.Changed += (s, e) => changes++;
             view.Location.Val = new V3d(0, 0, 1);

@@ -55,7 +55,7 @@ namespace Jallador.Tests
             var target = t.RenderTargets.Count > 0 ? t.DefaultRenderTarget : null;
             var corners = new[] { -0.1, 0.1 }.SelectMany(x => new[] { -0.1, 0.1 }.SelectMany(y => new[] { -0.1, 0.1 }.Select(z => new V3d(x, y, z)))).ToArray();
             Log.Add(string.Format("render {0} at {1} visible {2} viewport {3}", m_lamp.InstanceName, t.ModelToWorldTransform.TransformPos(V3d.Zero),
-                t.ClippingHullIntersectsAxisAlignedBoundingBox(corners), target == null ? "" : target.Viewport.X + "," + target.Viewport.Width));
+                t.ClippingHullIntersectsAxisAlignedBoundingBox(corners), target == null ? "" : target.Viewport.X + "," + target.Viewport.Width + "x" + target.Viewport.Height));
             return true;
         }
 
@@ -174,6 +174,8 @@ namespace Jallador.Tests
             Assert.Contains("viewport 50,50", LampRule.Log.First(l => l.StartsWith("render a")));
             Assert.Contains("viewport 5,10", LampRule.Log.First(l => l.StartsWith("render b")));
             Assert.Equal(5, target.Viewport.X);
+            new ViewportAttribute(0, 0, 1, 1, new Lamp("c", 1)) { Width = 120, Height = 90, X = 30, Y = 15 }.Render(state);
+            Assert.Contains("viewport 30,120x90", LampRule.Log.First(l => l.StartsWith("render c")));
             Assert.False(graph.PrepareRender(state));
             Assert.True(new Lamp("c", 1).PrepareRender(state));
         }
@@ -214,6 +216,16 @@ namespace Jallador.Tests
             lamp.DisposeResources(state, new object[] { 1, 2 });
             Assert.Equal(1, signals);
             Assert.Contains("resources 2", LampRule.Log);
+
+            state = NewState();
+            state.UsePathForType.Add(Lamp.Identifier);
+            var left = new PushPathComponentAttribute("left", lamp);
+            var paths = new Group(left, new PushPathComponentAttribute("right", lamp));
+            paths.Render(state);
+            Assert.True(left.DisposeAndRemove(state, false, true));
+            paths.DisposeAndRemove(state);
+            paths.Render(state);
+            Assert.Equal(4, LampRule.Log.Count(l => l.StartsWith("created")));
         }
 
         [Fact]
@@ -238,6 +250,7 @@ namespace Jallador.Tests
             Assert.Equal(101, graph.GetAggregator(0, (a, b) => a + b, null, state)());
             Assert.Equal(10, Assert.Single(scaled));
             Assert.Equal(1, Scale.Current);
+            Assert.Equal(2, new Group(new HalfLeaf(new Weight())).DepthFirst().Count());
         }
 
         class RecordScale : ILeafAction

@@ -66,7 +66,7 @@ namespace Jallador.Rendering
 
         }
 
-        private Trafo3d m_trafo = Trafo3d.Identity;
+        private Trafo3d m_trafo = Trafo3d.ViewTrafo(V3d.Zero, -V3d.XAxis, V3d.YAxis, V3d.ZAxis); // the default pose: right = forward x sky
 
         public Trafo3d Trafo
         {

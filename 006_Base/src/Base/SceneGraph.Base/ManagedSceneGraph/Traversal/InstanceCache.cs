@@ -60,7 +60,8 @@ namespace Jallador.SceneGraph
                 if (m_pathMap.TryGetValue(key, out removedItem))
                 {
                     m_pathMap.Remove(key);
-                    m_keysMap.Remove(shortKey);
+                    m_keysMap[shortKey].Remove(key);
+                    if (m_keysMap[shortKey].Count == 0) m_keysMap.Remove(shortKey);
 
                     return true;
                 }

@@ -60,6 +60,7 @@ namespace Jallador.SceneGraph
             }
             set
             {
+                m_dims.Max.X += value - m_dims.Min.X;
                 m_dims.Min.X = value;
             }
         }
@@ -72,6 +73,7 @@ namespace Jallador.SceneGraph
             }
             set
             {
+                m_dims.Max.Y += value - m_dims.Min.Y;
                 m_dims.Min.Y = value;
             }
         }

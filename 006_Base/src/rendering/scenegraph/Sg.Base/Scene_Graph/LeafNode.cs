@@ -77,7 +77,7 @@ namespace Jallador.SceneGraph
 
     #region HalfLeaf
 
-    public class HalfLeaf : AbstractAttribute
+    public class HalfLeaf : AbstractAttribute, INode
     {
         public HalfLeaf(ISg child)
             : base(child)
