@@ -66,7 +66,7 @@ namespace Jallador.Rendering
 
         }
 
-        private Trafo3d m_trafo = Trafo3d.ViewTrafo(V3d.Zero, -V3d.XAxis, V3d.YAxis, V3d.ZAxis); // the default pose: right = forward x sky
+        private Trafo3d m_trafo = Trafo3d.Identity;
 
         public Trafo3d Trafo
         {
@@ -174,6 +174,8 @@ namespace Jallador.Rendering
                 var forward = Forward.Val;
                 e.Value = right == forward ? V3d.YAxis : V3d.Cross(right, forward).Normalized;
             };
+
+            m_trafo = Trafo3d.ViewTrafo(Location.Val, Right.Val, Up.Val, Forward.Val);
         }
 
         public ControllableViewTrafo(Trafo3d trafo)
