@@ -174,6 +174,8 @@ namespace Jallador.Rendering
                 var forward = Forward.Val;
                 e.Value = right == forward ? V3d.YAxis : V3d.Cross(right, forward).Normalized;
             };
+
+            m_trafo = Trafo3d.ViewTrafo(Location.Val, Right.Val, Up.Val, Forward.Val);
         }
 
         public ControllableViewTrafo(Trafo3d trafo)
