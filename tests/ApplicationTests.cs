@@ -297,9 +297,15 @@ namespace Jallador.Tests
             var app = new SimpleRenderApplication(new StandInRenderer(null), true);
             var window = app.RenderView;
             app.BackgroundColor = new C4f(0, 1, 0, 1);
+            app.MainViewTrafo.Forward.Val = new V3d(0, 1, 1);
+            var forward = app.MainViewTrafo.Forward.Val;
+            app.RenderTask.AddResourceManagerTriggers(m_desktop);
+            var output = new StringWriter();
+            var console = Console.Out;
             using (new DiskStoreServer(store, port))
             {
                 Environment.SetEnvironmentVariable("JALLADOR_SCREENSHOT_STORE", "http://localhost:" + port + "/");
+                Console.SetOut(output);
                 try
                 {
                     Run(app,
@@ -310,11 +316,13 @@ namespace Jallador.Tests
                         Press(window, Keys.Alt | Keys.O), () => app.GlobalCullMode == CullMode.Clockwise,
                         Press(window, Keys.F), () => app.OverlayFpsEnabled,
                         Press(window, Keys.L), () => app.HeadLightEnabled,
+                        Press(window, Keys.H), Press(window, Keys.Alt | Keys.S),
                         Press(window, Keys.Alt | Keys.F12), () => Desktop("Screenshot").Length == 1,
                         Press(window, Keys.Menu), Press(window, Keys.F12), () => Desktop("Screenshot").Length == 2,
-                        Press(window, Keys.F11), () => Desktop("Panorama").Length == 1);
+                        Press(window, Keys.F11), () => Desktop("Panorama").Length == 1,
+                        Press(window, Keys.T), Press(window, Keys.F1), () => File.Exists(Path.Combine(m_desktop, "cacheStatistics.txt")));
                 }
-                finally { Environment.SetEnvironmentVariable("JALLADOR_SCREENSHOT_STORE", null); }
+                finally { Console.SetOut(console); Environment.SetEnvironmentVariable("JALLADOR_SCREENSHOT_STORE", null); }
             }
 
             var blob = store.Load<Blob>(store.ListPrimaryKeys(typeof(Blob)).Single());
@@ -328,7 +336,9 @@ namespace Jallador.Tests
                 Assert.Equal(new Size(6 * 256, 256), panorama.Size);
                 Assert.Equal(Color.Lime.ToArgb(), panorama.GetPixel(5 * 256 + 9, 9).ToArgb());
             }
-            Assert.Equal(V3d.YAxis, app.MainViewTrafo.Forward.Val);
+            Assert.InRange((app.MainViewTrafo.Forward.Val - forward).Length, 0, 1e-9);
+            foreach (var help in new[] { "toggle fps overlay", "toggles info overlay", "toggles headlight", "toggles double sided lighting", "semantic scene graph:" }) Assert.Contains(help, output.ToString());
+            Assert.Contains(File.ReadAllLines(Path.Combine(m_desktop, "cacheStatistics.txt"))[0], output.ToString());
         }
 
         #endregion

@@ -161,7 +161,6 @@ namespace Jallador.Tests
             var state = NewState();
             var target = state.Renderer.CreateRenderToTextureTarget(100, 50);
             state.RenderTargets.DefaultRenderTarget = target;
-            target.Viewport.BatchUpdate(5, 5, 10, 10);
             var graph = new Group(new ViewportAttribute(ViewportAttribute.Mode.RightHalf, new Lamp("a", 3)), new Lamp("b", 0));
             graph.Render(state);
             state.Renderer.RendererStatistics.Reset();
@@ -172,8 +171,8 @@ namespace Jallador.Tests
             Console.SetOut(console);
             Assert.Contains("DrawCallCount: 2", output.ToString());
             Assert.Contains("viewport 50,50", LampRule.Log.First(l => l.StartsWith("render a")));
-            Assert.Contains("viewport 5,10", LampRule.Log.First(l => l.StartsWith("render b")));
-            Assert.Equal(5, target.Viewport.X);
+            Assert.Contains("viewport 0,100", LampRule.Log.First(l => l.StartsWith("render b")));
+            Assert.Equal(50, target.Viewport.Height);
             Assert.False(graph.PrepareRender(state));
             Assert.True(new Lamp("c", 1).PrepareRender(state));
         }

@@ -54,7 +54,7 @@ namespace Jallador.Rendering
         private IRenderTarget m_renderTarget;
         private TraversalState m_rootState = new TraversalState();
         private RenderTaskProps m_properties = new RenderTaskProps();
-        private ISg m_semanticSg, m_overlaySg, m_controlSg, m_initSg, m_rendererSg;
+        private ISg m_semanticSg = EmptyLeaf.Singleton, m_overlaySg, m_controlSg, m_initSg, m_rendererSg;
         private Camera m_mainCameraInstance;
         private FpsHelper m_fps = new FpsHelper();
 
@@ -335,12 +335,13 @@ namespace Jallador.Rendering
 
         /// <summary>
         /// Captures the six cube faces around the main camera in the next kernel cycles and saves
-        /// them side by side as a PNG on the desktop.
+        /// them side by side as a PNG on the desktop; then the camera and target are as before.
         /// </summary>
         public void SavePanoramaToDesktop()
         {
             const int size = 256;
             var target = m_renderTarget;
+            var view = MainViewTrafo.Clone();
             var path = DesktopFile("Panorama " + DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss-fff") + ".png");
             Kernel.CQ.Enqueue(new CreateCubeMapCmd(m_renderer, MainViewTrafo, size, BackgroundColor,
                 t => m_renderTarget = t,
@@ -354,7 +355,7 @@ namespace Jallador.Rendering
                     }
                     Report.Line("panorama saved to {0}", path);
                 },
-                () => m_renderTarget = target));
+                () => { m_renderTarget = target; MainViewTrafo.CopyFrom(view); }));
         }
 
         private static string DesktopFile(string name)

@@ -1,10 +1,12 @@
+using Jallador.Rendering;
 using Jallador.State;
 
 namespace Jallador.SceneGraph.UI
 {
     /// <summary>
     /// Toggles the environment bool of a <see cref="KeyTriggeredBoolEnv"/> when its key is down on
-    /// the "DefaultKeyboard" (and takes the key, so that one press toggles once).
+    /// the "DefaultKeyboard" (and takes the key, so that one press toggles once). Its help text is
+    /// handed on to the task's camera controller as a trigger that never fires, so H lists it.
     /// </summary>
     [Rule(typeof(KeyTriggeredBoolEnv))]
     public class KeyTriggeredBoolEnvRule : IRule
@@ -14,6 +16,8 @@ namespace Jallador.SceneGraph.UI
         public KeyTriggeredBoolEnvRule(KeyTriggeredBoolEnv instance, AbstractTraversal traversal)
         {
             m_instance = instance;
+            var task = traversal.EnvironmentMap.GetRenderTask() as ControllableRenderTask;
+            if (task != null && task.CameraController != null) task.CameraController.AddTrigger(new Trigger(instance.HelpText, state => false, null));
         }
 
         public void InitForPath(AbstractTraversal t) { }

@@ -19,6 +19,7 @@ namespace Jallador.Rendering.StandIn
             ClientSize = new System.Drawing.Size(width, height);
             Text = title;
             m_target = target;
+            m_viewport.BatchUpdate(0, 0, width, height);
         }
 
         #region IRenderView

@@ -14,6 +14,7 @@ namespace Jallador.Rendering.StandIn
         {
             m_width = width;
             m_height = height;
+            m_viewport.BatchUpdate(0, 0, width, height);
         }
 
         public int Width { get { return m_width; } }

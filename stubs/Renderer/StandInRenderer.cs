@@ -1,19 +1,23 @@
 // Stand-in for the Direct3D renderer (not rebuilt): an IRenderer that computes projection
 // matrices for real, opens windowed render forms that paint their clear colour, renders to
 // texture targets whose image is a bitmap of the clear colour, and counts draw calls in its
-// RendererStatistics. It draws no pixels of geometry; as a managed renderer it keeps no resources.
-// Members no job calls throw NotSupportedException.
+// RendererStatistics. It draws no pixels of geometry; as a managed renderer and resource manager it
+// keeps no resources. Members no job calls throw NotSupportedException.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Jallador.Base;
 using Jallador.Math;
 using Jallador.Rendering.Resources;
 
 namespace Jallador.Rendering.StandIn
 {
-    public class StandInRenderer : IManagedRenderer
+    public class StandInRenderer : IManagedRenderer, IResourceManager
     {
         private RendererStatistics m_statistics = new RendererStatistics();
+        private StandInResourceCache m_textureCache = new StandInResourceCache("texture cache");
+        private StandInResourceCache m_vertexBufferCache = new StandInResourceCache("vertex buffer cache");
+        private StandInResourceCache m_indexBufferCache = new StandInResourceCache("index buffer cache");
 
         public StandInRenderer(RendererInitProperties properties)
         {
@@ -204,6 +208,48 @@ namespace Jallador.Rendering.StandIn
 
         public void InitManagedRenderer(int minLifetime, long maxTexUploadPerFrame, long maxBufUploadPerFrame,
             int delayAfterTexUpload, int delayAfterBufUpload, ResourcePool texPool, ResourcePool bufPool) { }
+
+        public IResourceCache TextureCache { get { return m_textureCache; } }
+
+        public IResourceCache VertexBufferCache { get { return m_vertexBufferCache; } }
+
+        public IResourceCache IndexBufferCache { get { return m_indexBufferCache; } }
+
+        /// <summary>
+        /// Writes the textures of the texture cache to disk: it holds none, so no file is written.
+        /// </summary>
+        public void DumpAllTexturesToDisk() { }
+
+        /// <summary>
+        /// Writes the statistics of the three caches to the file, a line each.
+        /// </summary>
+        public void StatisticsToFile(string filename)
+        {
+            File.WriteAllLines(filename, new[] { m_textureCache.Statistics, m_vertexBufferCache.Statistics, m_indexBufferCache.Statistics });
+        }
+
+        /// <summary>
+        /// Saves what the caches hold (nothing) as a resource profile, which a
+        /// <see cref="ResourceManagerBinding"/> loads as its ResourceProfile.
+        /// </summary>
+        public void ProfileToFile(string filename)
+        {
+            Runtime.Storage.Save(new CacheElements(), filename);
+        }
+
+        public void ForceCollection() { throw new NotSupportedException(); }
+
+        public IResource RequestResource(object data, Guid hash, int priority, bool immediate, bool replaceable, bool shouldReplace) { throw new NotSupportedException(); }
+
+        public LazyResourceUpload LazyResourceUploadEnabled { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+
+        public bool ResourcePinningEnabled { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+
+        public void TouchResource(object data, Guid hash) { throw new NotSupportedException(); }
+
+        public IResource GetResource(object data, Guid hash) { throw new NotSupportedException(); }
+
+        public ResourceLocation GetResourceLocation(object data, Guid guid) { throw new NotSupportedException(); }
 
         #endregion
 
