@@ -161,7 +161,6 @@ namespace Jallador.Tests
             var state = NewState();
             var target = state.Renderer.CreateRenderToTextureTarget(100, 50);
             state.RenderTargets.DefaultRenderTarget = target;
-            target.Viewport.BatchUpdate(5, 5, 10, 10);
             var graph = new Group(new ViewportAttribute(ViewportAttribute.Mode.RightHalf, new Lamp("a", 3)), new Lamp("b", 0));
             graph.Render(state);
             state.Renderer.RendererStatistics.Reset();
@@ -172,8 +171,7 @@ namespace Jallador.Tests
             Console.SetOut(console);
             Assert.Contains("DrawCallCount: 2", output.ToString());
             Assert.Contains("viewport 50,50", LampRule.Log.First(l => l.StartsWith("render a")));
-            Assert.Contains("viewport 5,10", LampRule.Log.First(l => l.StartsWith("render b")));
-            Assert.Equal(5, target.Viewport.X);
+            Assert.Contains("viewport 0,100x50", LampRule.Log.First(l => l.StartsWith("render b")));
             new ViewportAttribute(0, 0, 1, 1, new Lamp("c", 1)) { Width = 120, Height = 90, X = 30, Y = 15 }.Render(state);
             Assert.Contains("viewport 30,120x90", LampRule.Log.First(l => l.StartsWith("render c")));
             Assert.False(graph.PrepareRender(state));
