@@ -89,6 +89,7 @@ namespace Jallador.Tests
             Assert.False(fresh.Exists(typeof(Node), a.PrimaryKey));
             Assert.Null(fresh.Load(typeof(Node), a.PrimaryKey));
             Assert.Empty(Keys(fresh));
+            Assert.Empty(fresh.ListPrimaryKeys(typeof(byte[])));   // its files have no extension; the type info file is no key
         }
 
         [Fact]
@@ -109,6 +110,21 @@ namespace Jallador.Tests
             Assert.Equal("old+a", target.Load<Node>(a.PrimaryKey).Text);
             Assert.Equal("b", target.Load<Node>(b.PrimaryKey).Text);
             Assert.Equal(Sorted(a.PrimaryKey, b.PrimaryKey), Keys(target));
+
+            var again = new DiskStore(NewDir());
+            again.Import(export + Path.DirectorySeparatorChar);
+            Assert.Equal("b", again.Load<Node>(b.PrimaryKey).Text);
+
+            var pending = NewDir();
+            Directory.CreateDirectory(pending);
+            for (int round = 0; round < 8; round++)   // exporting right after saving waits for the pending write
+            {
+                var c = new Node("c" + round);
+                c["Data"] = new byte[1 << 22];
+                source.Save(c);
+                source.Export<Node>(pending, c.PrimaryKey);
+                Assert.True(File.Exists(Path.Combine(pending, typeof(Node).GetCanonicalName(), c.PrimaryKey + ".bin")));
+            }
         }
 
         [Fact]
@@ -120,8 +136,10 @@ namespace Jallador.Tests
             using (store.SubscripeTypeForLazySave(typeof(Node)))
             {
                 store.Save(a, b);
+                Assert.Same(a, store.Load<Node>(a.PrimaryKey));   // before its write
                 Assert.Empty(Keys(store));
                 store.Delete(typeof(Node), b.PrimaryKey);
+                Assert.Null(store.Load<Node>(b.PrimaryKey));
                 store.PerformLazySave();
             }
             Assert.Equal(new[] { a.PrimaryKey }, Keys(store));
@@ -164,6 +182,18 @@ namespace Jallador.Tests
                 Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)e.Response).StatusCode);
                 e = Assert.Throws<WebException>(() => web.DownloadString(url + "items/NoSuchType"));
                 Assert.Equal(HttpStatusCode.InternalServerError, ((HttpWebResponse)e.Response).StatusCode);
+
+                Assert.Equal("DiskStoreServer Version 1.0", web.DownloadString("http://127.0.0.1:" + port + "/version"));
+                Assert.Throws<WebException>(() => web.DownloadString("http://" + Environment.MachineName + ":" + port + "/version"));   // local clients only
+                PersistentInstance odd = new Node("odd");
+                odd["Since"] = new Version(1, 2);   // a class no store message carries
+                using (var ms = new MemoryStream())
+                {
+                    using (var coder = new BinaryWritingCoder(ms)) coder.Code(ref odd);
+                    e = Assert.Throws<WebException>(() => web.UploadData(url + "items", ms.ToArray()));
+                }
+                Assert.Equal(HttpStatusCode.InternalServerError, ((HttpWebResponse)e.Response).StatusCode);
+                Assert.False(store.Exists(typeof(Node), odd.PrimaryKey));
             }
             Assert.Throws<WebException>(() => web.DownloadString(url + "version"));
         }
@@ -195,6 +225,9 @@ namespace Jallador.Tests
                 remote.Export<Node>(relative, a.PrimaryKey);
                 store.Delete(typeof(Node), a.PrimaryKey);
                 remote.Import(relative);
+                Assert.Equal("a", store.Load<Node>(a.PrimaryKey).Text);
+                store.Delete(typeof(Node), a.PrimaryKey);
+                remote.Import(relative + Path.DirectorySeparatorChar);
                 Assert.Equal("a", store.Load<Node>(a.PrimaryKey).Text);
             }
         }

@@ -12,13 +12,15 @@ namespace Jallador.Runtime
     /// <summary>
     /// Reads what a <see cref="BinaryWritingCoder"/> wrote: each value is rebuilt with its written
     /// runtime type, an object written twice comes back as one instance, and an object that is
-    /// <see cref="IAwakeable"/> is woken once its content is read. The stream stays open.
+    /// <see cref="IAwakeable"/> is woken once its content is read. The stream stays open. A coder
+    /// made with a type filter reads only the types it accepts.
     /// </summary>
     public sealed class BinaryReadingCoder : ICoder, IDisposable
     {
         private readonly BinaryReader m_reader;
         private readonly List<object> m_objects = new List<object>();
         private readonly List<Type> m_types = new List<Type>();
+        private readonly Func<Type, bool> m_accept;
 
         /// <summary>
         /// A coder reading from the given stream.
@@ -26,6 +28,15 @@ namespace Jallador.Runtime
         public BinaryReadingCoder(Stream stream)
         {
             m_reader = new BinaryReader(stream, Encoding.UTF8, true);
+        }
+
+        /// <summary>
+        /// A coder reading from the given stream that throws on a type the filter does not accept.
+        /// </summary>
+        public BinaryReadingCoder(Stream stream, Func<Type, bool> accept)
+            : this(stream)
+        {
+            m_accept = accept;
         }
 
         #region ICoder Members
@@ -159,6 +170,7 @@ namespace Jallador.Runtime
             var name = m_reader.ReadString();
             var type = Type.GetType(name);
             if (type == null) throw new InvalidDataException("Unknown type " + name);
+            if (m_accept != null && !m_accept(type)) throw new InvalidDataException("Type not accepted " + name);
             m_types.Add(type);
             return type;
         }

@@ -1,5 +1,6 @@
 using Jallador.Runtime;
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -32,7 +33,7 @@ namespace Jallador.Store
             this.Server = new HttpServer();
 
             this.Server.HttpListener.Prefixes.Add(String.Format("http://localhost:{0}/", this.Port));
-            this.Server.HttpListener.Prefixes.Add(String.Format("http://{1}:{0}/", this.Port, System.Environment.MachineName));
+            this.Server.HttpListener.Prefixes.Add(String.Format("http://{1}:{0}/", this.Port, System.Net.IPAddress.Loopback));
 
             this.Server.SwitchToNewStyle();
 
@@ -85,7 +86,7 @@ namespace Jallador.Store
 
                     var o = new Object();
                     ms.Seek(0, SeekOrigin.Begin);
-                    using (var bcReader = new BinaryReadingCoder(ms))                                                                   
+                    using (var bcReader = new BinaryReadingCoder(ms, IsItemType))                                                                   
                     { 
                         bcReader.Code(ref o); 
                     }
@@ -97,6 +98,16 @@ namespace Jallador.Store
                     state.Context.SendReply(item.PrimaryKey.ToString());
                 }
             }
+        }
+
+        /// <summary>
+        /// The types a posted item carries: the item, its table of values, and values that are
+        /// value types, arrays, lists or dictionaries.
+        /// </summary>
+        private static bool IsItemType(Type type)
+        {
+            return typeof(PersistentInstance).IsAssignableFrom(type) || type.IsValueType || type.IsArray
+                || (type.IsGenericType && (type.GetGenericTypeDefinition() == typeof(List<>) || type.GetGenericTypeDefinition() == typeof(Dictionary<,>)));
         }
 
         private void HandlerItemsTypeGet(HttpServerRequestInfo state)

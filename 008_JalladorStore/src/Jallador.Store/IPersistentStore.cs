@@ -463,7 +463,7 @@ namespace Jallador.Store
 
             var files = Directory
                 .GetFiles(prefix, "*.*", SearchOption.AllDirectories)
-                .Select(s => s.Substring(prefix.Length + 1))
+                .Select(s => s.Substring(prefix.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar))
                 .ToArray();
 
             Report.BeginTimed(4, "Importing");

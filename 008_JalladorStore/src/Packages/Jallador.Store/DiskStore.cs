@@ -179,6 +179,7 @@ namespace Jallador.Store
             }
             finally
             {
+                m_lazySavingInProgress = false;
                 if (lockTaken) m_lazySaveLock.Exit();
             }
         }
@@ -195,6 +196,12 @@ namespace Jallador.Store
                     if (m_typesForLazySave.ContainsKey(item.GetType()))
                     {
                         m_pendingLazySaves[item] = item;
+                        BindType(item.GetType());
+                        lock (m_cache)
+                        {
+                            m_cache[item.GetType()][item.PrimaryKey] = new WeakReference(item);
+                            m_guid2notFoundOnDisk.Remove(item.PrimaryKey);
+                        }
                         Report.Line("LAZY save_{0} {1} {2}", ++_debugSaveCount, item.PrimaryKey, item.GetType().Name);
                         return;
                     }
@@ -290,7 +297,7 @@ namespace Jallador.Store
 
             // quick check if this item has been created on this disk store
             // (returns null withour any file lookup)
-            if (m_guid2notFoundOnDisk.ContainsKey(primaryKey)
+            lock (m_cache) if (m_guid2notFoundOnDisk.ContainsKey(primaryKey)
                 && m_guid2notFoundOnDisk[primaryKey] == type
                 ) return null;
             {
@@ -500,7 +507,7 @@ namespace Jallador.Store
                     if (type.IsAssignableFrom(t))
                     {
                         var lIsCached = false;
-                        lock (m_lock)
+                        lock (m_cache)
                         {
                             lIsCached = m_cache.ContainsKey(t) && m_cache[t].ContainsKey(primaryKey);
                         }
@@ -580,6 +587,7 @@ namespace Jallador.Store
             var files = Directory.GetFiles(path, "*" + Extension(type));
 
             return files
+                .Where(s => Path.GetFileName(s) != "_typename.txt")
                 .Select(s => Path.GetFileNameWithoutExtension(s))
                 .Select(s => new Guid(s));
         }
@@ -635,6 +643,7 @@ namespace Jallador.Store
             if (!Directory.Exists(targetDirName)) Directory.CreateDirectory(targetDirName);
 
             var localPath = GetFileNameForItem(type, primaryKey) + Extension(type);
+            while (GetCancelActionForPendingSaveOrNull(type, primaryKey) != null) Thread.Sleep(10);
             if (!File.Exists(localPath))
             {
                 Report.Line("skipping unknown item {0} {1}", type.Name, primaryKey);
@@ -669,7 +678,7 @@ namespace Jallador.Store
                 throw new ArgumentException();
             var prefix = Path.GetFullPath(sourceDirName);
             var files = Directory.GetFiles(prefix, "*.*", SearchOption.AllDirectories)
-                .Select(s => s.Substring(prefix.Length + 1))
+                .Select(s => s.Substring(prefix.Length).TrimStart(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar))
                 .ToArray();
 
             Report.BeginTimed("Importing");
@@ -763,8 +772,9 @@ namespace Jallador.Store
         
         private void NotifyOnSavedSubscribers(PrimaryKey key)
         {
-            if (!m_onSavedCallbacks.ContainsKey(key.Type)) return;
-            foreach (var d in m_onSavedCallbacks[key.Type].Values)
+            Action<PrimaryKey>[] callbacks;
+            lock (m_onSavedCallbacks) { if (!m_onSavedCallbacks.ContainsKey(key.Type)) return; callbacks = m_onSavedCallbacks[key.Type].Values.ToArray(); }
+            foreach (var d in callbacks)
             {
                 d(key);
             }
@@ -779,7 +789,7 @@ namespace Jallador.Store
                 m_onSavedCallbacks[typeof(T)][index] = callback;
                 return new Disposable(() =>
                 {
-                    m_onSavedCallbacks[typeof(T)].Remove(index);
+                    lock (m_onSavedCallbacks) m_onSavedCallbacks[typeof(T)].Remove(index);
                 });
             }
         }
@@ -872,7 +882,7 @@ namespace Jallador.Store
             }
 
             lock (m_type2path) m_type2path[type] = path;
-            lock (m_cache) m_cache[type] = new Dictionary<Guid, WeakReference>();
+            lock (m_cache) if (!m_cache.ContainsKey(type)) m_cache[type] = new Dictionary<Guid, WeakReference>();
         }
 
         private void BindItem(PersistentInstance item)
