@@ -64,7 +64,9 @@ namespace Jallador.Runtime
             }
             catch (Exception)
             {
-                return; // stopped
+                if (m_httpListener.IsListening)   // one request failed: go on accepting
+                    try { m_httpListener.BeginGetContext(OnContext, null); } catch (Exception) { }
+                return; // stopped, or that request failed
             }
             var dispatcher = m_dispatcher2;
             if (dispatcher != null) dispatcher.Dispatch(context);

@@ -12,12 +12,19 @@ namespace Jallador.SceneGraph.UI
     public class KeyTriggeredBoolEnvRule : IRule
     {
         private KeyTriggeredBoolEnv m_instance;
+        private CameraController m_cameraController;
+        private Trigger m_trigger;
 
         public KeyTriggeredBoolEnvRule(KeyTriggeredBoolEnv instance, AbstractTraversal traversal)
         {
             m_instance = instance;
             var task = traversal.EnvironmentMap.GetRenderTask() as ControllableRenderTask;
-            if (task != null && task.CameraController != null) task.CameraController.AddTrigger(new Trigger(instance.HelpText, state => false, null));
+            if (task != null && task.CameraController != null)
+            {
+                m_cameraController = task.CameraController;
+                m_trigger = new Trigger(instance.HelpText, state => false, null);
+                m_cameraController.AddTrigger(m_trigger);
+            }
         }
 
         public void InitForPath(AbstractTraversal t) { }
@@ -35,6 +42,7 @@ namespace Jallador.SceneGraph.UI
 
         public bool DisposeAndRemove(DisposeAndRemoveTraversal t)
         {
+            if (m_cameraController != null) m_cameraController.RemoveTrigger(m_trigger);
             return true;
         }
     }

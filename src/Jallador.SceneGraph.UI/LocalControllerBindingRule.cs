@@ -14,6 +14,7 @@ namespace Jallador.SceneGraph.UI
     public class LocalControllerBindingRule : IRule
     {
         private IBinderWithConnect m_binder;
+        private string m_stateName;
 
         public LocalControllerBindingRule(LocalControllerBinding instance, AbstractTraversal traversal)
         {
@@ -33,7 +34,7 @@ namespace Jallador.SceneGraph.UI
                 state = keyboard;
             }
             else throw new ArgumentException("no local controller " + instance.Target);
-            StateManager.Global.Add(state);
+            m_stateName = StateManager.Global.Add(state);
             traversal.EnvironmentMap[instance.Target] = state;
         }
 
@@ -47,6 +48,7 @@ namespace Jallador.SceneGraph.UI
         public bool DisposeAndRemove(DisposeAndRemoveTraversal t)
         {
             if (m_binder != null) m_binder.Disconnect();
+            StateManager.Global.Remove(m_stateName);
             return true;
         }
     }
