@@ -111,6 +111,53 @@ namespace Jallador.Tests
         }
 
         [Fact]
+        public void DoubleTextBoxKeepsTheStatesDigitsAndShowsItAfterAnEdit()
+        {
+            var text = new TextBox();
+            var other = new Button();
+            var state = new SingleValueState<double>();
+            using (var form = new Form())
+            {
+                form.Controls.Add(text);
+                form.Controls.Add(other);
+                form.Show();
+                var binder = new DoubleTextBoxBinder();
+                binder.Init(state, text);
+                state.Value = 1.2345;
+                binder.TransferStateOut();
+                Assert.Equal("1.23", text.Text);
+                Assert.Equal(1.2345, state.Value);
+
+                text.Focus();
+                text.Text = "3.75";
+                text.Modified = true;
+                binder.TransferStateOut();
+                Assert.Equal(3.75, state.Value);
+                other.Focus();
+                state.Value = 4.5678;
+                binder.TransferStateOut();
+                Assert.Equal("4.57", text.Text);
+                text.Focus();
+                binder.TransferStateOut();
+                Assert.Equal(4.5678, state.Value);
+            }
+        }
+
+        [Fact]
+        public void LongUpDownStopsAtTheEndOfTheLongRange()
+        {
+            Control c;
+            var binder = Create(typeof(SingleValueState<long>), out c);
+            var upDown = (NumericUpDown)c;
+            var state = new SingleValueState<long>();
+            binder.Init(state, upDown);
+            upDown.Value = long.MaxValue;
+            upDown.UpButton();
+            Assert.Equal(long.MaxValue, state.Value);
+            Assert.Equal(long.MaxValue, upDown.Value);
+        }
+
+        [Fact]
         public void ToggleButtonFlipsTheState()
         {
             var button = new Button();

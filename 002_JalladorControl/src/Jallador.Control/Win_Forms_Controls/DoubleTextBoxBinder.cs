@@ -29,7 +29,7 @@ namespace Jallador.Control
         public void Init(IState state,
                     object uiElement)
         {
-            Init((SingleValueState<double>)state, (TextBox)uiElement);
+            Init((SingleValueState<double>)state, (TextBoxBase)uiElement);
         }
 
         public void Init(IState state,
@@ -62,14 +62,17 @@ namespace Jallador.Control
 
         public void TransferStateOut()
         {
-            if (m_textBox.Modified)
+            if (m_textBox.Modified && m_textBox.Focused)
             {
                 OnTextChanged(null, null);
             }
             else
             {
                 string formattedDouble = m_value.Value.ToString("0.00", CultureInfo.InvariantCulture);
+                m_textBox.TextChanged -= new EventHandler(OnTextChanged);
                 m_textBox.Text = formattedDouble;
+                m_textBox.TextChanged += new EventHandler(OnTextChanged);
+                m_textBox.Modified = false;
             }
         }
     }

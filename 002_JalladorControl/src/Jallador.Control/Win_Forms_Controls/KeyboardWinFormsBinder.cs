@@ -34,8 +34,8 @@ namespace Jallador.Control
                 (sender, e) => m_keyboard.SignalKeyDown((WEControls.Keys)System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.Key));
             controlledBy.KeyUp +=
                 (sender, e) => m_keyboard.SignalKeyUp((WEControls.Keys)System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.Key));
-            controlledBy.KeyUp +=
-                (sender, e) => m_keyboard.SignalKeyPress(Convert.ToChar(System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.Key)));
+            controlledBy.TextInput +=
+                (sender, e) => { foreach (char c in e.Text) m_keyboard.SignalKeyPress(c); };
         }
 
         public IState State

@@ -82,6 +82,7 @@ namespace Jallador.Control
 
             m_currentGeneration = m_listSelection.Generation;
 
+            m_editMode = true;
             m_listBox.Items.Clear();
             m_listBox.Items.AddRange(
                 m_listSelection.Items.Select(x => (object)x).ToArray());
@@ -91,12 +92,10 @@ namespace Jallador.Control
                 m_listBox.SelectedItems.Clear();
                 var selectedItems = new List<T>(); ;
                 selectedItems.AddRange(m_listSelection.SelectedItems);
-                m_editMode = true;
                 foreach (T o in selectedItems)
                 {
                     m_listBox.SelectedItems.Add(o);
                 }
-                m_editMode = false;
             }
             else
             {
@@ -104,6 +103,7 @@ namespace Jallador.Control
                 m_listBox.SelectedItems.Clear();
                 m_listBox.SelectedItem = (object) m_listSelection.SelectedItem;
             }
+            m_editMode = false;
         }
     }
 }

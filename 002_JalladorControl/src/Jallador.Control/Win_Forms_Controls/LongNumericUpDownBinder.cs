@@ -21,8 +21,8 @@ namespace Jallador.Control
         {
             m_value = value;
             m_numericUpDown = numericUpDown;
-            m_numericUpDown.Minimum = decimal.MinValue;
-            m_numericUpDown.Maximum = decimal.MaxValue;
+            m_numericUpDown.Minimum = long.MinValue;
+            m_numericUpDown.Maximum = long.MaxValue;
             m_numericUpDown.DecimalPlaces = 0;
             m_numericUpDown.Increment = 1;
             m_numericUpDown.ValueChanged +=
