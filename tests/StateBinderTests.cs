@@ -58,6 +58,12 @@ namespace Jallador.Tests
             upDown.Value = 2;
             Assert.Equal(new[] { 2.0, 2.0 }, states.Select(s => s.Value));
             Assert.Equal(2, changed);
+
+            var prices = Two(1.25m, 1.25m);
+            var priceBox = new NumericUpDown();
+            new WinFormsNumericUpDownBinder(prices, new FieldSpec(null) { Minimum = 0, Maximum = 10, Step = 0.25, DecimalPlaces = 2 }, priceBox);
+            Assert.Equal(2, priceBox.DecimalPlaces);
+            Assert.Equal(1.25m.ToString("F2"), priceBox.Text);
         }
 
         [Fact]
@@ -229,8 +235,10 @@ namespace Jallador.Tests
             var spec = parts[0].Spec();
             var count = new NumericUpDown();
             var on = new CheckBox();
-            var now = new EditorPanel { SyncImmediately = true, Controls = { { "Count", count }, { "On", on } } };
+            var now = new EditorPanel { SyncImmediately = true, Controls = { { "Count", count }, { "On", on }, { "Size", new TrackBar() } } };
             var binders = DefaultBinders.CreateBindersForEditableInstanceAndCustomControl(editables, spec, now);
+            Assert.Equal(2, binders.Count);
+            Assert.DoesNotContain(null, StateManager.Binders.Items);
             count.Value = 5;
             on.CheckState = CheckState.Checked;
             Assert.True(parts.All(p => p.Count == 5 && p.On));

@@ -58,6 +58,7 @@ namespace Jallador.State
                     var states = editableInstances.Select(x => x.GetSubState<IState>(field.Name));
                 
                     var b = CreateAndInit(states, field, uiControl);
+                    if (b == null) continue;
 
                     if (syncImmediately) b.Changed += (s, e) =>
                     {

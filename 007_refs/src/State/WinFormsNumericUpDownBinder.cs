@@ -36,7 +36,7 @@ namespace Jallador.State
             m_numericUpDown.Maximum = double.IsNaN(m_spec.Maximum) ? int.MaxValue : (decimal)(double)m_spec.Maximum;
             m_numericUpDown.Increment = (decimal)(double)m_spec.Step;
 
-            if (m_type == typeof(ValueState<float>) || m_type == typeof(ValueState<double>))
+            if (m_type == typeof(ValueState<float>) || m_type == typeof(ValueState<double>) || m_type == typeof(ValueState<decimal>))
             {
                 m_numericUpDown.DecimalPlaces = m_spec.DecimalPlaces;
             }

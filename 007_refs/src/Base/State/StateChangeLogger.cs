@@ -165,10 +165,10 @@ namespace Jallador.State
             }
             else
             {
-                m_savedBatch = m_currentBatch;
+                var savedBatch = m_currentBatch;
                 m_currentBatch = new Batch() { Ops = new List<IOp>() { op } };
                 ExecuteBatch();
-                m_currentBatch = m_savedBatch;
+                m_currentBatch = savedBatch;
             }
         }
 
@@ -269,7 +269,7 @@ namespace Jallador.State
 
             var batch = m_undo.Pop();
 
-            DisableUndo();
+            var undoEnabled = DisableUndo();
             InternalExecute(batch, (op, fieldOp) =>
             {
                 var s = fieldOp.OldValue as IState;
@@ -285,7 +285,7 @@ namespace Jallador.State
                     fieldOp.State.SetFrom(s, false);
                 }
             }, ExecuteType.Undo);
-            EnableUndo();
+            m_undoEnabled = undoEnabled;
 
             m_redo.Push(batch);
 
@@ -306,7 +306,7 @@ namespace Jallador.State
 
             var batch = m_redo.Pop();
 
-            DisableUndo();
+            var undoEnabled = DisableUndo();
             InternalExecute(batch, (op, fieldOp) =>
             {
                 var s = fieldOp.NewValue as IState;
@@ -322,7 +322,7 @@ namespace Jallador.State
                     fieldOp.State.SetFrom(s, false);
                 }
             }, ExecuteType.Redo);
-            EnableUndo();
+            m_undoEnabled = undoEnabled;
 
             m_undo.Push(batch);
 

@@ -57,7 +57,7 @@ namespace Jallador.State
                 var value = kvp.Value;
 
                 TValue valueOfB;
-                if (!b.TryGetValue(kvp.Key, out valueOfB) || !value.Equals(valueOfB))
+                if (!b.TryGetValue(kvp.Key, out valueOfB) || !object.Equals(value, valueOfB))
                 {
                     return false;
                 }
@@ -74,7 +74,7 @@ namespace Jallador.State
             }
             set
             {
-                if (m_value.ContainsKey(key) && (m_value[key].Equals(value)))
+                if (m_value.ContainsKey(key) && object.Equals(m_value[key], value))
                 {
                     return;
                 }
@@ -187,7 +187,7 @@ namespace Jallador.State
         {
             var dict = value as Dictionary<TKey, TValue>;
 
-            return DictionaryEquals(m_value, dict);
+            return dict != null && DictionaryEquals(m_value, dict);
         }
 
         public int Generation
@@ -221,7 +221,7 @@ namespace Jallador.State
 
         public override int GetHashCode()
         {
-            return m_value.GetHashCode();
+            return m_value.Keys.Aggregate(m_value.Count, (h, k) => h ^ k.GetHashCode());
         }
 
         public override bool Equals(object other)

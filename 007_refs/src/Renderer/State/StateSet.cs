@@ -133,6 +133,13 @@ namespace Jallador.State
             else
             {
                 wr.Target = state;
+
+                m_statesWithAccumulation.Remove(wr);
+                m_statesWithHistory.Remove(wr);
+                m_statesWithSync.Remove(wr);
+                if (state is IStateWithAccumulation) m_statesWithAccumulation.Add(wr);
+                if (state is IStateWithHistory) m_statesWithHistory.Add(wr);
+                if (state is IStateWithSync) m_statesWithSync.Add(wr);
             }
         }
 
@@ -273,8 +280,8 @@ namespace Jallador.State
             {
                 m_spinLock.Enter(ref lockTaken);
 
-                m_statesWithAccumulation.Where(x => x.IsAlive).Run(
-                    x => ((IStateWithAccumulation)x.Target).ResetAccumulatedState());
+                m_statesWithAccumulation.Select(x => (IStateWithAccumulation)x.Target).Where(x => x != null).Run(
+                    x => x.ResetAccumulatedState());
             }
             finally
             {
@@ -289,8 +296,8 @@ namespace Jallador.State
             {
                 m_spinLock.Enter(ref lockTaken);
 
-                m_statesWithHistory.Where(x => x.IsAlive).Run(
-                    x => ((IStateWithHistory)x.Target).ResetHistory());
+                m_statesWithHistory.Select(x => (IStateWithHistory)x.Target).Where(x => x != null).Run(
+                    x => x.ResetHistory());
             }
             finally
             {

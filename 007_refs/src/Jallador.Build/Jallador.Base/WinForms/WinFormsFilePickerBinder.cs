@@ -157,13 +157,14 @@ namespace Jallador.State
                 var dialog = new FolderBrowserDialog();
 
                 if(!string.IsNullOrEmpty(m_textBox.Text))
-                    dialog.SelectedPath = Path.GetDirectoryName(m_textBox.Text); 
+                    dialog.SelectedPath = m_textBox.Text;
 
                 if (dialog.ShowDialog() == DialogResult.OK)
                 {
                     m_textBox.Text = dialog.SelectedPath;
                     ControlValueChanged();
                 }
+                dialog.Dispose();
             }
             else
             {
@@ -188,6 +189,7 @@ namespace Jallador.State
                     m_textBox.Text = dialog.FileName;
                     ControlValueChanged();
                 }
+                dialog.Dispose();
             }
         }
 
