@@ -52,6 +52,20 @@ namespace Jallador.Tests
 
             var clone = (PerspectiveCamera)new PerspectiveCamera(System.Math.PI / 2, new Box2d { Min = new V2d(0.5, 0), Max = new V2d(1, 1) }, 1, 10, 1, s_renderer).Clone();
             Near(System.Math.PI / 2, clone.FullWindowHorizontalFieldOfViewInRadians);
+
+            // the field of view of a sub-window: the right half of a 90 degree view spans 45 degrees
+            var half = new PerspectiveCamera(System.Math.PI / 2, new Box2d { Min = new V2d(0.5, 0), Max = new V2d(1, 1) }, 1, 10, 1, s_renderer);
+            Near(System.Math.PI / 4, half.HorizontalFieldOfViewInRadians);
+            half.HorizontalFieldOfViewInRadians = System.Math.PI / 4;
+            Near(System.Math.PI / 2, half.FullWindowHorizontalFieldOfViewInRadians);
+            Near(new V3d(-1, 1, 0), Project(half.ProjectionTransform, new V3d(0, 1, 1)));
+            half.VerticalFieldOfViewInRadians = System.Math.PI / 2;
+            Near(System.Math.PI / 2, half.FullWindowVerticalFieldOfViewInRadians);
+            var tile = new PerspectiveCamera(1, new Box2d { Min = new V2d(0.25, 0.6), Max = new V2d(1, 0.9) }, 1, 10, 1.5, s_renderer);
+            tile.HorizontalFieldOfViewInRadians = 0.9;
+            Near(0.9, tile.HorizontalFieldOfViewInRadians);
+            tile.VerticalFieldOfViewInRadians = 0.3;
+            Near(0.3, tile.VerticalFieldOfViewInRadians);
         }
 
         [Fact]
@@ -67,6 +81,15 @@ namespace Jallador.Tests
             var ray = cam.CalculatePickRay(new V2i(0, 0), new V2i(60, 30));
             Near(V3d.ZAxis, ray.Direction);
             Near(new V3d(2.95, 1.45, 0), ray.Origin);   // the top left pixel: right is -x
+
+            // a sub-window: the right half of the view
+            var half = new OrthoCamera(4, new Box2d { Min = new V2d(0.5, 0), Max = new V2d(1, 1) }, 1, 11, 2, s_renderer);
+            Near(new V3d(-1, -1, 0), Project(half.ProjectionTransform, new V3d(0, -1, 1)));
+            Near(new V3d(1, 1, 1), Project(half.ProjectionTransform, new V3d(2, 1, 11)));
+            half.ViewTrafo = cam.ViewTrafo;
+            Near(new V3d(-1.0 / 60, 29.0 / 30, 0), half.CalculatePickRay(new V2i(0, 0), new V2i(60, 30)).Origin);
+            half.Window = Box2d.Unit;
+            Near(0, Project(half.ProjectionTransform, new V3d(0, -1, 1)).X);
         }
 
         [Fact]

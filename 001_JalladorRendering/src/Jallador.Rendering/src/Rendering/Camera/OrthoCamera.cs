@@ -52,7 +52,7 @@ namespace Jallador.Rendering
         public Box2d Window
         {
             get { return m_window; }
-            set { m_window = value; }
+            set { m_window = value; UpdateCameraProjection(); }
         }
 
         protected override void CalculateProjectionTransform(ref M44d m)
@@ -64,7 +64,7 @@ namespace Jallador.Rendering
             var halfWidth = Width.Val * 0.5;
             var halfHeight = Height.Val * 0.5;
 
-            m = Renderer.CreateOrthographicProjection(-halfWidth, halfWidth, -halfHeight, halfHeight, NearDistance.Val, FarDistance.Val, false);
+            m = Renderer.CreateOrthographicProjection(Width.Val * m_window.Min.X - halfWidth, Width.Val * m_window.Max.X - halfWidth, Height.Val * m_window.Min.Y - halfHeight, Height.Val * m_window.Max.Y - halfHeight, NearDistance.Val, FarDistance.Val, false);
         }
 
         public override Ray3d CalculatePickRay(V2d pixelCoords, V2i windowSize)
@@ -80,6 +80,8 @@ namespace Jallador.Rendering
         {
             // use window coords (between 0 and 1)
             var windowCoords = pixelCoords / ((V2d)windowSize);
+
+            windowCoords = new V2d(m_window.Min.X + m_window.Size.X * windowCoords.X, 1.0 - m_window.Max.Y + m_window.Size.Y * windowCoords.Y);
 
             var viewCoordsOnNearPlane = new V3d((windowCoords.X - 0.5) * Width.Val, (windowCoords.Y - 0.5) * -Height.Val, m_nearDistance.Val);
 

@@ -73,7 +73,7 @@ namespace Jallador.Rendering
 
             set
             {
-                m_fovInRadians = value;
+                m_fovInRadians = FullWindowFieldOfView(value, m_window.Min.X, m_window.Max.X);
                 UpdateNearWidth();
                 UpdateFarWidth();
                 UpdateCameraProjection();
@@ -138,9 +138,19 @@ namespace Jallador.Rendering
 
             set
             {
-                HorizontalFieldOfViewInRadians =
-                    2.0 * Fun.Atan(Fun.Tan(value / 2.0) * m_aspectRatio.Val);
+                FullWindowVerticalFieldOfViewInRadians =
+                    FullWindowFieldOfView(value, m_window.Min.Y, m_window.Max.Y);
             }
+        }
+
+        // the full window FOV whose part between min and max (window coords) spans windowFov:
+        // the inverse of the getters' fov1 - fov2, with u = tan(windowFov / 2) and t = 2 * tan(full FOV / 2)
+        private static double FullWindowFieldOfView(double windowFov, double min, double max)
+        {
+            var u = Fun.Tan(windowFov * 0.5);
+            var size = max - min;
+            var t = 4.0 * u / (size * (1.0 - u * u) + (size * size * (1.0 - u * u) * (1.0 - u * u) - 16.0 * u * u * (0.5 - min) * (0.5 - max)).Sqrt());
+            return 2.0 * Fun.Atan(t * 0.5);
         }
 
         public double NearWidth { get { return m_nearWidth * m_window.SizeX; } }

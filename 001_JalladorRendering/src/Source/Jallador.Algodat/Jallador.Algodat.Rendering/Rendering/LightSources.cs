@@ -79,7 +79,11 @@ namespace Jallador.Rendering
             }
 
             if (light.Name != null)
+            {
                 m_namedLights.Remove(light.Name);
+                foreach (var outer in DirectionalLights.Cast<ILightSource>().Concat(PointLights.Cast<ILightSource>()).Concat(SpotLights.Cast<ILightSource>()))
+                    if (outer.Name == light.Name) { m_namedLights[light.Name] = outer; break; }
+            }
         }
 
         /// <summary>
@@ -108,6 +112,10 @@ namespace Jallador.Rendering
             PointLights.Clear();
             SpotLights.Clear();
             m_namedLights = new SymbolDict<ILightSource>();
+
+            m_dirLightsGeneration++;
+            m_pointLightsGeneration++;
+            m_spotLightsGeneration++;
         }
 
         /// <summary>
