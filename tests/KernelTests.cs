@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Jallador.Commands;
@@ -123,6 +124,28 @@ namespace Jallador.Tests
             Application.Run(idle);
             Assert.Equal(stopped, Kernel.Cycles);
             Kernel.CQ.ProcessCommands();
+        }
+
+        [Fact]
+        public void StartRendersWithoutARenderForm()
+        {
+            typeof(Kernel).GetField("s_renderForm", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            int rendered = 0;
+            EventHandler onRendering = (s, e) => rendered++;
+            Kernel.OnRendering += onRendering;
+            var form = new Form();
+            Kernel.Start(true);
+            CloseAfter(form, 5, () => { if (rendered == 0) Kernel.NeedProcessing = true; });
+            try { Application.Run(form); }
+            finally
+            {
+                Kernel.Stop();
+                Kernel.OnRendering -= onRendering;
+                Kernel.NeedProcessing = false;
+                Kernel.CQ.ProcessCommands();
+            }
+
+            Assert.Equal(1, rendered);
         }
     }
 }

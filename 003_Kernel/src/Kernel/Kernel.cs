@@ -153,13 +153,13 @@ namespace Jallador.Runtime
                     if (OnRendering != null)
                     {
                         // call pre rendering on Form
-                        s_renderForm.PreRender();
+                        if (s_renderForm != null) s_renderForm.PreRender();
 
 						// do the rendering
                         OnRendering(null, EventArgs.Empty);
                         
                         // call post rendering on Form
-                        s_renderForm.PostRender();
+                        if (s_renderForm != null) s_renderForm.PostRender();
                     }
 
 					
