@@ -6,7 +6,7 @@ using System.Threading;
 
 namespace Jallador.Rendering.Hlsl
 {
-    public class HlslDebugShaderSourceProvider : IShaderSourceProvider
+    public class HlslDebugShaderSourceProvider : IShaderSourceProvider, IDisposable
     {
         private readonly Action<string> m_dataModified;
         private readonly FileSystemWatcher m_fileSystemWatcher;
@@ -61,6 +61,11 @@ namespace Jallador.Rendering.Hlsl
                 return File.Exists(filename) ? File.ReadAllText(filename) : null;
             }
             return content;
+        }
+
+        public void Dispose()
+        {
+            if (m_fileSystemWatcher != null) m_fileSystemWatcher.Dispose();
         }
     }
 }

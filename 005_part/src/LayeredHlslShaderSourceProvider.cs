@@ -2,7 +2,7 @@ using System;
 
 namespace Jallador.Rendering.Hlsl
 {
-    public class LayeredHlslShaderSourceProvider : IShaderSourceProvider
+    public class LayeredHlslShaderSourceProvider : IShaderSourceProvider, IDisposable
     {
         private readonly HlslShaderSourceProvider m_shaderSourceProvider;
         private readonly HlslDebugShaderSourceProvider m_debugSourceProvider;
@@ -26,6 +26,11 @@ namespace Jallador.Rendering.Hlsl
         public IShaderSourceProvider EmbeddedSourceProvider
         {
             get { return m_shaderSourceProvider; }
+        }
+
+        public void Dispose()
+        {
+            m_debugSourceProvider.Dispose();
         }
     }
 }
