@@ -156,6 +156,24 @@ namespace Jallador.Tests
         }
 
         [Fact]
+        public void RenamedInstancesAndEmptyPathsKeepTheirOwnKeys()
+        {
+            var state = NewState();
+            var lamp = new Lamp("d", 1);
+            lamp.Render(state);
+            lamp.InstanceName = "e";
+            lamp.Render(state);
+            Assert.Equal(new[] { "created d", "created e" }, LampRule.Log.Where(l => l.StartsWith("created")));
+
+            var copy = StringPath.Empty;
+            copy.Push("left");
+            Assert.Empty(StringPath.Empty.PathStack);
+            var next = StringPath.Empty;
+            next.Push("right");
+            Assert.Equal("right", next.PathStack.Peek().E0);
+        }
+
+        [Fact]
         public void RenderTraversalDrawsOnTheRendererAndViewportIsRestored()
         {
             var state = NewState();
@@ -274,6 +292,14 @@ namespace Jallador.Tests
             Assert.InRange(instance.Get<int>("Count", state), 3, 4);
             Assert.Equal(2.5, preset.GetDoubleFromString("Size", 0));
             Assert.Same(preset, instance.GetActivePreset(state));
+            Assert.Equal("bright", instance.PresetName);
+            var dim = new LampPreset();
+            dim["Power"] = 1;
+            state.PresetMap["dim"] = dim;
+            var renamed = preset.CreatePresetInstance();
+            renamed.PresetName = "dim";
+            Assert.Equal(1, renamed.Get<int>("Power", state));
+            Assert.Same(dim, renamed.GetActivePreset(state));
             Assert.Equal(3, new PresetInstance("none").Get("Power", state, 3));
             Assert.True(new BoolParameterGenerator(1).GetNewValue());
             Assert.InRange(new DoubleParameterGenerator(new Range1d(2, 3)).GetNewValue(), 2, 3);
@@ -300,6 +326,8 @@ namespace Jallador.Tests
             var graph = new Group(shared, new OnOffAttribute(true, new Lamp("child", 4) { Child = shared }), EmptyLeaf.Singleton);
             graph.Save(file);
             var loaded = (Group)Load.As<ISg>(file);
+            new PresetInstance("bright").Save(file);
+            Assert.Equal("bright", Load.As<PresetInstance>(file).PresetName);
             File.Delete(file);
 
             var nodes = loaded.SubNodes.ToArray();

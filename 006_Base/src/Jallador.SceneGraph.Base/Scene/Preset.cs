@@ -7,8 +7,6 @@ namespace Jallador.SceneGraph
     {
         public new const string Identifier = "PresetInstance";
         
-        string m_presetName;
-
         public static class Properties
         {
             public const string PresetName = "PresetName";
@@ -22,7 +20,7 @@ namespace Jallador.SceneGraph
 
         #region Constructors
 
-        public PresetInstance(string presetName) : base(Identifier) { m_presetName = presetName; }
+        public PresetInstance(string presetName) : base(Identifier) { PresetName = presetName; }
 
         #endregion
 
@@ -38,7 +36,7 @@ namespace Jallador.SceneGraph
             else
             {
                 Preset preset;
-                if (!state.PresetMap.TryGetValue(m_presetName, out preset))
+                if (!state.PresetMap.TryGetValue(PresetName, out preset))
                     return defaultValue;
 
                 return preset.Get<T>(key, defaultValue);
@@ -52,7 +50,7 @@ namespace Jallador.SceneGraph
 
         public Preset GetActivePreset(TraversalState state)
         {
-            return state.PresetMap[m_presetName];
+            return state.PresetMap[PresetName];
         }
 
         #endregion

@@ -131,7 +131,7 @@ namespace Jallador.SceneGraph
                                     "    return new " + type.Name + "((" + ruleAttribute.InstanceType.Name + ")instance, traversal);" + Environment.NewLine +
                                     "}" + Environment.NewLine;
 
-                                    throw new Exception(msg, e.InnerException);
+                                    throw new Exception(msg, e.InnerException ?? e);
                                 }
                             });
                             ruleCreator = defaultCreator;

@@ -30,7 +30,7 @@ namespace Jallador.SceneGraph
 
         #region Methods
 
-        public static StringPath Empty = new StringPath(Enumerable.Empty<string>());
+        public static StringPath Empty { get { return new StringPath(Enumerable.Empty<string>()); } }
 
         public void Push(string component)
         {

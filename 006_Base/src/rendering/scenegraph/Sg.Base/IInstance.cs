@@ -64,7 +64,7 @@ namespace Jallador.SceneGraph
         public string InstanceName
         {
             get { return m_instanceName; }
-            set { m_instanceName = value; }
+            set { m_instanceName = value; m_instanceNameAsSymbol = Symbol.Create(value); }
         }
 
         private Symbol m_instanceNameAsSymbol;
