@@ -7,6 +7,8 @@ namespace Jallador.SceneGraph
     {
         public new const string Identifier = "PresetInstance";
         
+        string m_presetName;
+
         public static class Properties
         {
             public const string PresetName = "PresetName";
