@@ -162,6 +162,23 @@ namespace Jallador.Tests
         }
 
         [Fact]
+        public void CursorOptionsSetBeforeInitReachTheState()
+        {
+            var panel = new InputPanel();
+            using (var controller = new CameraController(s_perspective, View(), panel, false))
+            {
+                Assert.True(controller.MouseCursorStopsAtScreenBorder);
+                controller.MouseCursorStopsAtScreenBorder = false;
+                controller.MouseCursorHidingEnabled = true;
+                controller.Init();
+                Assert.False(controller.State.MouseCursorStopsAtScreenBorder);
+                Assert.True(controller.State.MouseCursorHidingEnabled);
+                controller.MouseCursorHidingEnabled = false;
+                Assert.False(controller.State.MouseCursorHidingEnabled);
+            }
+        }
+
+        [Fact]
         public void OrbitActionsKeepTheDistanceToTheCentre()
         {
             foreach (var orbit in new IControllerAction[] { new ControllerActionMayaRollingBall(V3d.Zero, 1),
@@ -297,6 +314,11 @@ namespace Jallador.Tests
             view.Flush();
             Assert.Same(view.Image, frame);
             Assert.Equal(Color.Blue.ToArgb(), ((Bitmap)frame).GetPixel(3, 1).ToArgb());
+
+            // nobody listening: the frame is still taken
+            var unwatched = new VideoFrameView(4, 2, target);
+            unwatched.Flush();
+            Assert.Equal(Color.Blue.ToArgb(), ((Bitmap)unwatched.Image).GetPixel(3, 1).ToArgb());
         }
 
         [Fact]

@@ -447,7 +447,7 @@ namespace Jallador.Rendering
 
         private void OnLostFocus(object sender, EventArgs e)
         {
-            while (m_cursorShowCount < 0)
+            while (m_cursorShowCount < 0 || !m_mouseCursorHidingEnabled)
             {
                 m_leftMouseDown = false;
                 m_middleMouseDown = false;

@@ -175,7 +175,9 @@ namespace Jallador.Rendering
 
         public class RenderTaskProperties : Instance
         {
-            public RenderTaskProperties(RenderTaskProps properties) : base("RenderTaskProperties")
+            public const string Identifier = "RenderTaskProperties";
+
+            public RenderTaskProperties(RenderTaskProps properties) : base(Identifier)
             {
                 this["RenderTaskProperties"] = properties;
             }

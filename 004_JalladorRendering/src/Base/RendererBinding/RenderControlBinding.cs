@@ -23,7 +23,8 @@ namespace Jallador.Rendering
                     object form;
                     if (!traversal.EnvironmentMap.TryGetValue(instance.FormName, out form))
                         throw new ArgumentException(instance.FormName + " does not exist");
-                    IRenderView control = form.GetType().GetProperty(instance.ControlName).GetValue(form, null) as IRenderView;
+                    var property = form.GetType().GetProperty(instance.ControlName);
+                    IRenderView control = property == null ? null : property.GetValue(form, null) as IRenderView;
                     if (control == null)
                         throw new ArgumentException("Can not get " + instance.ControlName);
 

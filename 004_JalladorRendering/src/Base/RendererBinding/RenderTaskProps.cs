@@ -180,7 +180,7 @@ namespace Jallador.Rendering
         #endregion
     }
 
-    [Rule(typeof(RenderTaskProps))]
+    [Rule(typeof(RenderUI.RenderTaskProperties))]
     public class RenderTaskPropertiesRule : IRule, IDisposeAndRemove
     {
         RenderTaskProps m_properties;

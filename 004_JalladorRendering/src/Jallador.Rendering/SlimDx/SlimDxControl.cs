@@ -77,7 +77,7 @@ namespace Jallador.Rendering.SlimDx10
             {
                 m_cachedImage = m_source.Image;
             }
-            OnUpdated(this, new VideoFrameArgs(m_cachedImage));
+            if (OnUpdated != null) OnUpdated(this, new VideoFrameArgs(m_cachedImage));
         }
 
         public void SetFullscreen(bool fullscreen, V2i resolution)

@@ -43,6 +43,7 @@ namespace Jallador.Rendering
         ~WinFormEventConverter()
         {
             this.m_source.LostFocus -= new EventHandler(this.Source_LostFocus);
+            this.m_source.GotFocus -= new EventHandler(this.Source_GotFocus);
             this.m_source.MouseDown -= new MouseEventHandler(this.Source_MouseDown);
             this.m_source.MouseUp -= new MouseEventHandler(this.Source_MouseUp);
             this.m_source.MouseDoubleClick -= new MouseEventHandler(this.Source_MouseDoubleClick);

@@ -164,7 +164,7 @@ namespace Jallador.Rendering
             catch (Exception e)
             {
                 Report.Warn("Unhandled exception {0}", e.ToString());
-                throw e;
+                throw;
             }
             
         }
@@ -272,11 +272,6 @@ namespace Jallador.Rendering
             }
             else throw new ArgumentException();
 
-            RegisterRenderTask(name, task, () => { cmd.Dispose(); });
-            Kernel.CQ.Enqueue(cmd);
-
-            task.RootState.SetNonEmptyRules(m_ruleMap);
-
             if ((task.RootState.EnvironmentMap.Parent != null) && (task.RootState.EnvironmentMap.Parent != m_rootState.EnvironmentMap))
             {
                 throw new InvalidOperationException(
@@ -284,6 +279,11 @@ namespace Jallador.Rendering
                     "In most cases RenderTask should be created without explicit parent EnvironmentMap." + Environment.NewLine +
                     "Otherwise use RenderApplication's EnvironmentMap for InstanceCache sharing.");
             }
+
+            RegisterRenderTask(name, task, () => { cmd.Dispose(); });
+            Kernel.CQ.Enqueue(cmd);
+
+            task.RootState.SetNonEmptyRules(m_ruleMap);
 
             task.RootState.SetParentEnvironmentMap(m_rootState.EnvironmentMap);
 

@@ -51,7 +51,7 @@ namespace Jallador.Rendering
             /// <param name="dT">time</param>
             public void Step(ICamera camera, ControllableViewTrafo viewTrafo, double minOrthoWidth, double maxOrthoWidth, double dT)
             {
-                if (viewTrafo == null) return;
+                if (viewTrafo == null && !(camera is OrthoCamera)) return;
 
                 var orthoCam = camera as OrthoCamera;
                 if (orthoCam == null)
@@ -617,7 +617,7 @@ namespace Jallador.Rendering
                 state => state.IsKeyPressed(Keys.F2),
                 state =>
                 {
-                    var outfile = Path.Combine(path, "cacheStatistics.txt");
+                    var outfile = Path.Combine(path, "cacheConfiguration.txt");
                     m_resourceManager.ProfileToFile(outfile);
                     state.ClearKey(Keys.F2);
                 }));

@@ -20,6 +20,8 @@ namespace Jallador.Rendering
         private Control m_controlledBy;
         
         private ControllerState m_state;
+        private bool m_mouseCursorHidingEnabled = false;
+        private bool m_mouseCursorStopsAtScreenBorder = true;
 
         /// <summary>
         /// needed in case we want the first button's action to only remain active
@@ -60,6 +62,7 @@ namespace Jallador.Rendering
         /// </summary>
         public void Init()
         {   
+            if (m_control != null) return;
             InitControl(m_controlledBy);
         }
 
@@ -130,8 +133,12 @@ namespace Jallador.Rendering
         /// </summary>
         public Boolean MouseCursorHidingEnabled
         {
-            set { m_state.MouseCursorHidingEnabled = value; }
-            get { return m_state.MouseCursorHidingEnabled; }
+            set
+            {
+                m_mouseCursorHidingEnabled = value;
+                if (m_state != null) m_state.MouseCursorHidingEnabled = value;
+            }
+            get { return m_mouseCursorHidingEnabled; }
         }
 
         /// <summary>
@@ -139,8 +146,12 @@ namespace Jallador.Rendering
         /// </summary>
         public Boolean MouseCursorStopsAtScreenBorder
         {
-            set { m_state.MouseCursorStopsAtScreenBorder = value; }
-            get { return m_state.MouseCursorStopsAtScreenBorder; }
+            set
+            {
+                m_mouseCursorStopsAtScreenBorder = value;
+                if (m_state != null) m_state.MouseCursorStopsAtScreenBorder = value;
+            }
+            get { return m_mouseCursorStopsAtScreenBorder; }
         }
 
         /// <summary>
@@ -243,6 +254,7 @@ namespace Jallador.Rendering
                     {
                         action.Perform(m_controllableViewTrafo, m_state);
                     }
+                if (m_leftClick.Count > 0 && Changed != null) Changed(this, EventArgs.Empty);
             }
             if (e.Button == FirstButton)
             {
@@ -343,6 +355,8 @@ namespace Jallador.Rendering
             m_control = newControl;
 
             m_state = new ControllerState(m_control, m_cam, m_controllableViewTrafo);
+            m_state.MouseCursorHidingEnabled = m_mouseCursorHidingEnabled;
+            m_state.MouseCursorStopsAtScreenBorder = m_mouseCursorStopsAtScreenBorder;
 
             
             // connect events
