@@ -381,6 +381,7 @@ namespace Jallador.Rendering
                 MiddleActions.Clear();
                 StandardActions.Clear();
                 m_state.Dispose();
+                m_control = null;
             }
         }
 
