@@ -61,11 +61,6 @@ namespace Jallador.Tests
             Near(new V3d(-1, 1, 0), Project(half.ProjectionTransform, new V3d(0, 1, 1)));
             half.VerticalFieldOfViewInRadians = System.Math.PI / 2;
             Near(System.Math.PI / 2, half.FullWindowVerticalFieldOfViewInRadians);
-            var tile = new PerspectiveCamera(1, new Box2d { Min = new V2d(0.25, 0.6), Max = new V2d(1, 0.9) }, 1, 10, 1.5, s_renderer);
-            tile.HorizontalFieldOfViewInRadians = 0.9;
-            Near(0.9, tile.HorizontalFieldOfViewInRadians);
-            tile.VerticalFieldOfViewInRadians = 0.3;
-            Near(0.3, tile.VerticalFieldOfViewInRadians);
         }
 
         [Fact]

@@ -7,8 +7,6 @@ namespace Jallador.SceneGraph
     {
         public new const string Identifier = "PresetInstance";
         
-        string m_presetName;
-
         public static class Properties
         {
             public const string PresetName = "PresetName";

@@ -71,7 +71,6 @@ namespace Jallador.State
         LimitedStack<Batch> m_redo;
 
         Batch m_currentBatch;
-        Batch m_savedBatch;
 
         int m_batchStatusCount;
 
