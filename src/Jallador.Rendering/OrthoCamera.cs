@@ -71,9 +71,9 @@ namespace Jallador.Rendering
         {
             var pointOnNear = CalculatePointOnNearPlane(pixelCoords, windowSize);
 
-            var camPos = m_viewTrafo.Backward.Column(2).XYZ.Normalized;
+            var direction = m_viewTrafo.Backward.Column(2).XYZ.Normalized;
 
-            return new Ray3d(pointOnNear, camPos);
+            return new Ray3d(pointOnNear, direction);
         }
 
         public override V3d CalculatePointOnNearPlane(V2d pixelCoords, V2i windowSize)
