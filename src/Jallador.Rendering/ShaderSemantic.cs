@@ -4,7 +4,7 @@ namespace Jallador.Rendering
     {
         public static int ExtractIndex(ShaderSemantic s)
         {
-            return ((int)s & 0xFF0000) >> 16;
+            return (int)(s & ShaderSemantic.IndexMask) >> 16;
         }
 
         public static ShaderSemantic ExtractBaseSemantic(ShaderSemantic s)
