@@ -209,11 +209,11 @@ namespace Jallador.Rendering
 
         protected override void CalculateProjectionTransform(ref M44d m)
         {
-            var l = m_nearWidth;
+            var w = m_nearWidth;
             var h = m_nearWidth / m_aspectRatio.Val;
 
-            double left = (m_window.Min.X - 0.5) * l;
-            double right = (m_window.Max.X - 0.5) * l;
+            double left = (m_window.Min.X - 0.5) * w;
+            double right = (m_window.Max.X - 0.5) * w;
             double bottom = (m_window.Min.Y - 0.5) * h;
             double top = (m_window.Max.Y - 0.5) * h;
 
