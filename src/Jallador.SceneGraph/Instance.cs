@@ -20,8 +20,7 @@ namespace Jallador.SceneGraph
         public Instance(string typeName)
             : base(typeName)
         {
-            var guid = System.Guid.NewGuid();
-            m_instanceName = guid.ToString();
+            m_instanceName = System.Guid.NewGuid().ToString();
             m_instanceNameAsSymbol = Symbol.Create(m_instanceName);
         }
 
@@ -35,8 +34,7 @@ namespace Jallador.SceneGraph
         public Instance(Instance instance, Dictionary<string, object> overrides)
             : base(instance, overrides)
         {
-            var guid = System.Guid.NewGuid();
-            m_instanceName = guid.ToString();
+            m_instanceName = System.Guid.NewGuid().ToString();
             m_instanceNameAsSymbol = Symbol.Create(m_instanceName);
         }
 
@@ -88,9 +86,9 @@ namespace Jallador.SceneGraph
             var instanceKey = new InstanceKey(m_instanceNameAsSymbol, path.LastPath);
             var instanceCache = traversal.InstanceCache;
 
-            var rv = instanceCache.TryGetValue(m_instanceNameAsSymbol, instanceKey, isUsePathType, out instanceValue);
+            var cacheResult = instanceCache.TryGetValue(m_instanceNameAsSymbol, instanceKey, isUsePathType, out instanceValue);
             IRule rule;
-            if (!rv.RuleExists)
+            if (!cacheResult.RuleExists)
             {
                 if (!traversal.State.AllowRulesCreation) return traversal.DefaultResult();
                 var ruleData = traversal.RuleMap[m_typeName];
@@ -102,7 +100,7 @@ namespace Jallador.SceneGraph
             else
             {
                 rule = instanceValue.Rule;
-                if (rv.InitializationRequired && traversal.State.AllowRulesCreation)
+                if (cacheResult.InitializationRequired && traversal.State.AllowRulesCreation)
                 {
                     instanceCache.TransferToPathCache(m_instanceNameAsSymbol, instanceValue, path);
                     rule.InitForPath(traversal);
@@ -110,20 +108,19 @@ namespace Jallador.SceneGraph
             }
 
             traversal.State.ScopeStackPush(m_typeNameAsSymbol, rule);
-            TResult rvv;
-            var ans = rule as TInterface;
-            if (ans != null)
+            TResult result;
+            var ruleAsInterface = rule as TInterface;
+            if (ruleAsInterface != null)
             {
-                rvv = fun(ans, traversal);
+                result = fun(ruleAsInterface, traversal);
             }
             else
             {
-                var parameters = rule.SetParameters(traversal);
-                rvv = parameters.Traverse(traversal, fun);
+                result = rule.SetParameters(traversal).Traverse(traversal, fun);
             }
 
             traversal.State.ScopeStackPop(m_typeNameAsSymbol);
-            return rvv;
+            return result;
         }
 
         #endregion
