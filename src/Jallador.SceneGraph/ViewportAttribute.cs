@@ -112,33 +112,33 @@ namespace Jallador.SceneGraph
 
         #region IRenderable Members
 
-        public bool Render(RenderTraversal state)
+        public bool Render(RenderTraversal traversal)
         {
-            var target = state.DefaultRenderTarget;
+            var target = traversal.DefaultRenderTarget;
 
-            var before = target.Viewport;
-            var beforeDimensions = Box2i.FromMinAndSize(before.X, before.Y, before.Width, before.Height);
+            var viewport = target.Viewport;
+            var beforeDimensions = Box2i.FromMinAndSize(viewport.X, viewport.Y, viewport.Width, viewport.Height);
 
             switch (m_mode)
             {
                 case Mode.Full:
-                    before.BatchUpdate(0, 0, target.Width, target.Height);
+                    viewport.BatchUpdate(0, 0, target.Width, target.Height);
                     break;
                 case Mode.Custom:
-                    before.BatchUpdate(X, Y, Width, Height);
+                    viewport.BatchUpdate(X, Y, Width, Height);
                     break;
                 case Mode.LeftHalf:
-                    before.BatchUpdate(0, 0, target.Width / 2, target.Height);
+                    viewport.BatchUpdate(0, 0, target.Width / 2, target.Height);
                     break;
                 case Mode.RightHalf:
                     int w = target.Width / 2;
-                    before.BatchUpdate(w, 0, w, target.Height);
+                    viewport.BatchUpdate(w, 0, w, target.Height);
                     break;
             }
 
-            m_child.Render(state);
+            m_child.Render(traversal);
 
-            before.BatchUpdate(beforeDimensions.Min.X, beforeDimensions.Min.Y, beforeDimensions.SizeX, beforeDimensions.SizeY);
+            viewport.BatchUpdate(beforeDimensions.Min.X, beforeDimensions.Min.Y, beforeDimensions.SizeX, beforeDimensions.SizeY);
 
             return true;
         }
