@@ -27,7 +27,7 @@ namespace Jallador.SceneGraph
 
     public class IntParameterGenerator : ParameterGenerator<int>
     {
-        private RandomNR2 s_rnd = new RandomNR2();
+        private RandomNR2 m_rnd = new RandomNR2();
 
         //standard is an uniformly distributed random number between 0 and 100 (both inclusive)
         public IntParameterGenerator()
@@ -47,18 +47,18 @@ namespace Jallador.SceneGraph
 
         public void SetUniformDistribution(Range1i range)
         {
-            m_parameterGeneratorFunc = () => (s_rnd.UniformInt(range.Size + 1) + range.Min);
+            m_parameterGeneratorFunc = () => (m_rnd.UniformInt(range.Size + 1) + range.Min);
         }
 
         public void SetGaussianDistribution(double mean, double standardDeviation)
         {
-            m_parameterGeneratorFunc = () => ((new RandomGaussian(s_rnd)).GetDouble(mean, standardDeviation)).ToInt();
+            m_parameterGeneratorFunc = () => ((new RandomGaussian(m_rnd)).GetDouble(mean, standardDeviation)).ToInt();
         }
     }
 
     public class DoubleParameterGenerator : ParameterGenerator<double>
     {
-        private RandomNR2 s_rnd = new RandomNR2();
+        private RandomNR2 m_rnd = new RandomNR2();
 
         //standard is an uniformly distributed random number between 0 and 1 (both inclusive)
         public DoubleParameterGenerator()
@@ -78,18 +78,18 @@ namespace Jallador.SceneGraph
 
         public void SetUniformDistribution(Range1d range)
         {
-            m_parameterGeneratorFunc = () => (s_rnd.UniformDoubleClosed() * range.Size + range.Min);
+            m_parameterGeneratorFunc = () => (m_rnd.UniformDoubleClosed() * range.Size + range.Min);
         }
 
         public void SetGaussianDistribution(double mean, double standardDeviation)
         {
-            m_parameterGeneratorFunc = () => (new RandomGaussian(s_rnd)).GetDouble(mean, standardDeviation);
+            m_parameterGeneratorFunc = () => (new RandomGaussian(m_rnd)).GetDouble(mean, standardDeviation);
         }
     }
 
     public class BoolParameterGenerator : ParameterGenerator<bool>
     {
-        private RandomNR2 s_rnd = new RandomNR2();
+        private RandomNR2 m_rnd = new RandomNR2();
 
         //standard is a 50/50 distribution of true and false
         public BoolParameterGenerator()
@@ -104,7 +104,7 @@ namespace Jallador.SceneGraph
 
         public void SetProbability(double probability)
         {
-            m_parameterGeneratorFunc = () => (s_rnd.UniformDoubleFull() < probability);
+            m_parameterGeneratorFunc = () => (m_rnd.UniformDoubleFull() < probability);
         }
     }
 
