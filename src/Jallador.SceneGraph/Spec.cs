@@ -70,7 +70,7 @@ namespace Jallador.SceneGraph
         
         public static string GetUserInterfaceControlId(this ISpec spec)
         {
-            if (spec is InstanceSpec) return ((InstanceSpec)spec).Get<string>("UserInterfaceControl", null);
+            if (spec is InstanceSpec) return ((InstanceSpec)spec).Get<string>(InstanceSpec.Property.UIControl, null);
             if (spec is FieldSpec) return ((FieldSpec)spec).Get<string>("UIControl", null);
             return null;
         }
@@ -117,25 +117,25 @@ namespace Jallador.SceneGraph
         public InstanceSpec GetSpec(Type t)
         {
             var typeName = t.FullName;
-            bool b = false;
-            try { m_spinLock.Enter(ref b);
+            bool lockTaken = false;
+            try { m_spinLock.Enter(ref lockTaken);
                 InstanceSpec spec = null;
-                InstanceSpec theSpec;
-                if (m_specs.TryGetValue(typeName, out theSpec)) { spec = new InstanceSpec(theSpec); }
+                InstanceSpec cachedSpec;
+                if (m_specs.TryGetValue(typeName, out cachedSpec)) { spec = new InstanceSpec(cachedSpec); }
                 else
                 {
                     Type type;
                     if (m_types.TryGetValue(typeName, out type))
                     {
-                        var bla = (InstanceSpec)Activator.CreateInstance(type);
-                        m_specs[typeName] = bla;
-                        spec = bla;
+                        var newSpec = (InstanceSpec)Activator.CreateInstance(type);
+                        m_specs[typeName] = newSpec;
+                        spec = newSpec;
                     }
                 }
 
                 return spec;
             }
-            finally { if (b) m_spinLock.Exit(); }		
+            finally { if (lockTaken) m_spinLock.Exit(); }		
         }
     }
 }
