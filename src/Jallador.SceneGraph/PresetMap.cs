@@ -21,8 +21,7 @@ namespace Jallador.SceneGraph
         #region Methods
         public PresetMap Copy()
         {
-            var ruleMap = new PresetMap(this);
-            return ruleMap;
+            return new PresetMap(this);
         }
         #endregion
     }

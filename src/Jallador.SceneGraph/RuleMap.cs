@@ -24,8 +24,7 @@ namespace Jallador.SceneGraph
         #region Methods
         public RuleMap Copy()
         {
-            RuleMap ruleMap = new RuleMap(this);
-            return ruleMap;
+            return new RuleMap(this);
         }
         #endregion
 
@@ -72,8 +71,7 @@ namespace Jallador.SceneGraph
                         {
                             try
                             {
-                                var del = (RuleCreator)Delegate.CreateDelegate(typeof(RuleCreator), m, false);
-                                ruleCreator = del;
+                                ruleCreator = (RuleCreator)Delegate.CreateDelegate(typeof(RuleCreator), m, false);
                                 Report.Line(4, "[rule] {0} (decorated with [RuleCreator])", identifier);
 
                             }
@@ -91,8 +89,7 @@ namespace Jallador.SceneGraph
                             {
                                 try
                                 {
-                                    var del = (RuleCreator)Delegate.CreateDelegate(typeof(RuleCreator), creatorMethod, false);
-                                    ruleCreator = del;
+                                    ruleCreator = (RuleCreator)Delegate.CreateDelegate(typeof(RuleCreator), creatorMethod, false);
                                     if (ruleCreator != null)
                                     {
                                         Report.Line(4, "[rule] {0} (static method 'Creator')", identifier);
@@ -108,14 +105,11 @@ namespace Jallador.SceneGraph
 
                         if (ruleCreator == null)
                         {
-                            RuleCreator defaultCreator = default(RuleCreator);
-                            defaultCreator = ((instance, key, traversal, args) =>
+                            ruleCreator = ((instance, key, traversal, args) =>
                             {
                                 try
                                 {
-                                    var o = Activator.CreateInstance(type, instance, traversal);
-                                    var creatorResult = (IRule)o;
-                                    return creatorResult;
+                                    return (IRule)Activator.CreateInstance(type, instance, traversal);
                                 }
                                 catch (Exception e)
                                 {
@@ -134,7 +128,6 @@ namespace Jallador.SceneGraph
                                     throw new Exception(msg, e.InnerException ?? e);
                                 }
                             });
-                            ruleCreator = defaultCreator;
 
                             Report.Line(4, "[rule] {0}", identifier);
                         }
