@@ -128,9 +128,9 @@ namespace Jallador.SceneGraph
 
         public void TransferToPathCache(Symbol shortKey, InstanceValue instanceValue, StringPath stringPath)
         {
-            InstanceKey path = new InstanceKey(shortKey, stringPath.LastPath);
-            m_pathMap.Add(path, instanceValue);
-            m_keysMap[shortKey].Add(path);
+            InstanceKey key = new InstanceKey(shortKey, stringPath.LastPath);
+            m_pathMap.Add(key, instanceValue);
+            m_keysMap[shortKey].Add(key);
 
             instanceValue.ReferenceCount++;
         }
