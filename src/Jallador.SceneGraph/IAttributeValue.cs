@@ -3,7 +3,7 @@ using Jallador.Base;
 namespace Jallador.SceneGraph
 {
     /// <summary>
-    /// the attribute trafo stack traversal allows you to share data on an attression stack.
+    /// the attribute trafo stack traversal allows you to share data on an attribute stack.
     /// </summary>
     public interface IAttributeValue<TValue>
     {
