@@ -24,7 +24,7 @@ namespace Jallador.SceneGraph
             where TTraversal : GenericTraversal<TInterface, TTraversal, TResult>
         {
             var oldMap = traversal.PushPresetMap(m_presetMap);
-            var result = ((ITraversable)m_child).Traverse(traversal, fun);
+            var result = m_child.Traverse(traversal, fun);
             traversal.PopPresetMap(m_presetMap, oldMap); 
             return result;
         }

@@ -24,7 +24,7 @@ namespace Jallador.SceneGraph
             where TTraversal : GenericTraversal<TInterface, TTraversal, TResult>
         {
             var oldMap = traversal.PushRuleMap(m_ruleMap);
-            var result = ((ITraversable)m_child).Traverse(traversal, fun);
+            var result = m_child.Traverse(traversal, fun);
             traversal.PopRuleMap(m_ruleMap, oldMap);
             return result;
         }
