@@ -57,7 +57,7 @@ namespace Jallador.Control
         public void TransferStateOut()
         {
             if (m_value.ValueChanged)
-                m_numericUpDown.Value = (decimal)m_value.Value;
+                m_numericUpDown.Value = m_value.Value;
         }
     }
 }

@@ -67,7 +67,7 @@ namespace Jallador.Control
 
             m_comboBox.Items.Clear();
             m_comboBox.Items.AddRange(m_listSelection.Items.Select(x => (object)x).ToArray());
-            m_comboBox.SelectedItem = (object) m_listSelection.SelectedItem;
+            m_comboBox.SelectedItem = m_listSelection.SelectedItem;
             
         }
     }

@@ -101,7 +101,7 @@ namespace Jallador.Control
             {
                 m_listBox.SelectionMode = System.Windows.Forms.SelectionMode.One;
                 m_listBox.SelectedItems.Clear();
-                m_listBox.SelectedItem = (object) m_listSelection.SelectedItem;
+                m_listBox.SelectedItem = m_listSelection.SelectedItem;
             }
             m_editMode = false;
         }
