@@ -8,7 +8,7 @@ namespace Jallador.Control
     public class BoolStateCheckBoxBinder : IUserInterfaceStateBinder
     {
 
-        BoolState m_boolSelection;
+        BoolState m_boolState;
         CheckBox m_checkBox;
 
         public BoolStateCheckBoxBinder()
@@ -18,7 +18,7 @@ namespace Jallador.Control
         public void Init(BoolState boolState,
                 CheckBox checkBox)
         {
-            m_boolSelection = boolState;
+            m_boolState = boolState;
             m_checkBox = checkBox;
             m_checkBox.CheckedChanged +=
                 new EventHandler(OnCheckedChanged);
@@ -45,18 +45,18 @@ namespace Jallador.Control
 
         void OnCheckedChanged(object sender, EventArgs e)
         {
-            this.m_boolSelection.Value = m_checkBox.Checked;
+            this.m_boolState.Value = m_checkBox.Checked;
         }
 
         public IState State
         {
-            get { return m_boolSelection; }
+            get { return m_boolState; }
         }
 
         public void TransferStateOut()
         {
-            if (m_checkBox.Checked != m_boolSelection.Value)
-                m_checkBox.Checked = m_boolSelection.Value;
+            if (m_checkBox.Checked != m_boolState.Value)
+                m_checkBox.Checked = m_boolState.Value;
         }
     }
 }
