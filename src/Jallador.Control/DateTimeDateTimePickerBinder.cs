@@ -36,14 +36,14 @@ namespace Jallador.Control
         public void Init(IState state,
                     object form, string dateTimeGetter)
         {
-            var dateTime = form.GetType().
+            var dateTimePicker = form.GetType().
                 GetProperty(dateTimeGetter).
                 GetValue(form, null) as DateTimePicker;
-            if (dateTime == null)
+            if (dateTimePicker == null)
             {
                 throw new ArgumentException("Could not get DateTimePicker");
             }
-            this.Init((SingleValueState<DateTime>)state, dateTime);
+            this.Init((SingleValueState<DateTime>)state, dateTimePicker);
         }
 
         public void Init(IState state,
