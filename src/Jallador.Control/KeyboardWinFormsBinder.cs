@@ -1,7 +1,7 @@
 using Jallador.Runtime;
 using System;
 using Controls = System.Windows.Controls;
-using WEControls = System.Windows.Forms;
+using WFControls = System.Windows.Forms;
 
 namespace Jallador.Control
 {
@@ -14,7 +14,7 @@ namespace Jallador.Control
         public KeyboardWinFormsBinder()
         { }
 
-        public KeyboardWinFormsBinder(Keyboard keyboard, WEControls.Control controlledBy)
+        public KeyboardWinFormsBinder(Keyboard keyboard, WFControls.Control controlledBy)
         {
             m_keyboard = keyboard;
             m_control = controlledBy;
@@ -31,9 +31,9 @@ namespace Jallador.Control
             m_keyboard = keyboard;
             m_control = controlledBy;
             controlledBy.KeyDown += 
-                (sender, e) => m_keyboard.SignalKeyDown((WEControls.Keys)System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.Key));
+                (sender, e) => m_keyboard.SignalKeyDown((WFControls.Keys)System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.Key));
             controlledBy.KeyUp +=
-                (sender, e) => m_keyboard.SignalKeyUp((WEControls.Keys)System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.Key));
+                (sender, e) => m_keyboard.SignalKeyUp((WFControls.Keys)System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.Key));
             controlledBy.TextInput +=
                 (sender, e) => { foreach (char c in e.Text) m_keyboard.SignalKeyPress(c); };
         }
