@@ -50,8 +50,7 @@ namespace Jallador.Control
 			ControlBinderInfo cInfo = GetMatchingTypes(stateType);
             if (cInfo == null || cInfo.ControlType == null) return null;
 
-            object ctrl = Activator.CreateInstance(cInfo.ControlType);
-            return ctrl;
+            return Activator.CreateInstance(cInfo.ControlType);
 		}
 
 		public IUserInterfaceStateBinder CreateMatchingBinder(Type stateType)
