@@ -1,5 +1,5 @@
 /*
- * Stand-in for the Win32 calls of Kernel.cs and HighPerfTimer.cs under Mono: User32 PeekMessage and
+ * Stand-in for the Win32 calls of Kernel.cs under Mono: User32 PeekMessage and
  * Kernel32 QueryPerformanceCounter/QueryPerformanceFrequency. Jallador.dll.config maps
  * both DLL names to this library. Built by src/Jallador.csproj with gcc.
  */
