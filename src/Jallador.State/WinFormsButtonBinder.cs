@@ -28,11 +28,11 @@ namespace Jallador.State
         private void OnButtonClicked(object sender, EventArgs args)
         {
             // ClickAction needs to be read from Spec
-            if ((m_spec as FieldSpec).ContainsKey("ClickAction"))
+            if (m_spec.ContainsKey("ClickAction"))
             {
-                var magicFunction = (m_spec as FieldSpec).ClickAction;
-                if (magicFunction == null) return;
-                foreach (var b in m_states) magicFunction(((EditableInstance)b).Instance);
+                var clickAction = m_spec.ClickAction;
+                if (clickAction == null) return;
+                foreach (var b in m_states) clickAction(((EditableInstance)b).Instance);
                 if (Changed != null) Changed(this, EventArgs.Empty);
             }
         }
