@@ -32,9 +32,9 @@ namespace Jallador.State
         public override void Init(object target, out Func<IState, decimal> getter, out Action<IState, decimal> setter)
         {
             m_numericUpDown = (NumericUpDown)target;
-            m_numericUpDown.Minimum = double.IsNaN(m_spec.Minimum) ? int.MinValue : (decimal)(double)m_spec.Minimum;
-            m_numericUpDown.Maximum = double.IsNaN(m_spec.Maximum) ? int.MaxValue : (decimal)(double)m_spec.Maximum;
-            m_numericUpDown.Increment = (decimal)(double)m_spec.Step;
+            m_numericUpDown.Minimum = double.IsNaN(m_spec.Minimum) ? int.MinValue : (decimal)m_spec.Minimum;
+            m_numericUpDown.Maximum = double.IsNaN(m_spec.Maximum) ? int.MaxValue : (decimal)m_spec.Maximum;
+            m_numericUpDown.Increment = (decimal)m_spec.Step;
 
             if (m_type == typeof(ValueState<float>) || m_type == typeof(ValueState<double>) || m_type == typeof(ValueState<decimal>))
             {
@@ -73,7 +73,7 @@ namespace Jallador.State
                 m_numericUpDown.ForeColor = Color.Black;
             }
 
-            m_numericUpDown.Value = (decimal)val;
+            m_numericUpDown.Value = val;
         }
 
         #region events

@@ -71,7 +71,7 @@ namespace Jallador.State
                 return;
             }
 
-             m_textBox.Text = (string)val;
+             m_textBox.Text = val;
 
         }
 

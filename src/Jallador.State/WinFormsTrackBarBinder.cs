@@ -56,12 +56,12 @@ namespace Jallador.State
             // calculate scale factor
             var digitsList = new double[] { m_spec.Minimum, m_spec.Maximum, m_spec.Step };
             var maxDecimalDigits = digitsList.Max(x => Fun.DigitCountOfFractionalPart(x));
-            m_scaleFactor = (int)Fun.Pow(10.0, (double)maxDecimalDigits);
+            m_scaleFactor = (int)Fun.Pow(10.0, maxDecimalDigits);
 
             m_trackBar.Minimum = (int)(m_spec.Minimum * m_scaleFactor);
             m_trackBar.Maximum = (int)(m_spec.Maximum * m_scaleFactor);
             // for SnapToTicks
-            if (((Jallador.Algodat.InheritedDictionary<string, object>)m_spec).ContainsKey("Step"))
+            if (m_spec.ContainsKey("Step"))
             {
                 m_trackBar.TickFrequency = (int)(m_spec.Step * m_scaleFactor);
             }
@@ -77,8 +77,8 @@ namespace Jallador.State
             if (!s_getters.TryGetValue(m_type, out getterWithScale)) throw new ArgumentException("binder can not handle this type");
             if (!s_setters.TryGetValue(m_type, out setterWithScale)) throw new ArgumentException("binder can not handle this type");
 
-            setter = (state, value) => setterWithScale.Invoke(state, value, (double)m_scaleFactor);
-            getter = state => getterWithScale.Invoke(state, (double)m_scaleFactor);
+            setter = (state, value) => setterWithScale.Invoke(state, value, m_scaleFactor);
+            getter = state => getterWithScale.Invoke(state, m_scaleFactor);
         }
 
         public override bool HasUndefinedState { get { return false; } }
