@@ -136,8 +136,8 @@ namespace Jallador.State
 
         public void SetFrom(IState other, bool fireChanged)
         {
-            var otherHistoryString = (DictionaryState<TKey, TValue>)other;
-            var otherValue = otherHistoryString.Value;
+            var otherState = (DictionaryState<TKey, TValue>)other;
+            var otherValue = otherState.Value;
 
             if (DictionaryEquals(m_value, otherValue))
             {
