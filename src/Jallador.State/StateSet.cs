@@ -153,7 +153,7 @@ namespace Jallador.State
                 bool found = false;
                 foreach (var wr in m_states.Values)
                 {
-                    if (wr.IsAlive && ((IState)wr.Target) == state)
+                    if (wr.IsAlive && wr.Target == state)
                     {
                         found = true;
                         break;
@@ -175,8 +175,7 @@ namespace Jallador.State
             {
                 m_spinLock.Enter(ref lockTaken);
 
-                var res = m_states.ContainsKey(name) && m_states[name].IsAlive;
-                return res;
+                return m_states.ContainsKey(name) && m_states[name].IsAlive;
             }
             finally
             {
@@ -313,10 +312,9 @@ namespace Jallador.State
                 try
                 {
                     m_spinLock.Enter(ref lockTaken);
-                    var items = m_states.Where(x => x.Value.IsAlive)
+                    return m_states.Where(x => x.Value.IsAlive)
                         .Select(x => (IState)x.Value.Target)
                         .ToArray();
-                    return items;
                 }
                 finally
                 {
