@@ -247,8 +247,7 @@ namespace Jallador.State
                 var op = (InstanceOp)iop;
                 if (op.Instance.InstanceNameAsSymbol == instanceNameAsSymbol)
                 {
-                    var fields = op.Fields;
-                    fields.RemoveAll(f => f.FieldName == field);
+                    op.Fields.RemoveAll(f => f.FieldName == field);
                     if (op.Fields.Count == 0)
                         empty.Add(iop);
                 }
