@@ -10,7 +10,7 @@ namespace Jallador.Rendering.Hlsl
     {
         private readonly Action<string> m_dataModified;
         private readonly FileSystemWatcher m_fileSystemWatcher;
-        private static string m_shaderDebugDir = WorkDir.Name != null ? Path.Combine(WorkDir.Name, "ShaderDebug") : null;
+        private static string m_shaderDebugDir = WorkDir.Name != null ? Path.Combine(WorkDir.Name, Property.ShaderDebugDir) : null;
         private string m_suffix = string.Empty;
 
         public HlslDebugShaderSourceProvider(string suffix, Action<string> dataModified)
