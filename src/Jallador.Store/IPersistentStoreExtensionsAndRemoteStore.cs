@@ -247,17 +247,17 @@ namespace Jallador.Store
                     }
 
                     if (item.E1 == Guid.Empty) continue;
-                    var foo = self.Load(item.E0, item.E1);
-                    if (foo == null) continue;
+                    var instance = self.Load(item.E0, item.E1);
+                    if (instance == null) continue;
 
-                    var actual = new Tup<Type, Guid>(foo.GetType(), foo.PrimaryKey);
+                    var actual = new Tup<Type, Guid>(instance.GetType(), instance.PrimaryKey);
                     if (!seen.ContainsKey(actual.E0)) seen[actual.E0] = new Dictionary<Guid, Type>();
                     seen[actual.E0][actual.E1] = actual.E0;
 
                     if (actual.E1 != Guid.Empty)
                         yield return actual;
 
-                    var fromForeignKeys = foo.ForeignKeys.ToArrayDebug();
+                    var fromForeignKeys = instance.ForeignKeys.ToArrayDebug();
                     var fromRegisters = self.GenerateForeignKeysFor(actual.E0, actual.E1).ToArrayDebug();
 
                     var foreignKeys = fromForeignKeys.Concat(fromRegisters);
