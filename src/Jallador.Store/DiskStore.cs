@@ -692,8 +692,8 @@ namespace Jallador.Store
                 {
                     if (Path.GetFileName(a) != "_typename.txt")
                     {
-                        var typename = Path.Combine(Path.GetDirectoryName(b), "_typename.txt");
-                        var typeName = File.ReadAllText(typename);
+                        var typeInfoFileName = Path.Combine(Path.GetDirectoryName(b), "_typename.txt");
+                        var typeName = File.ReadAllText(typeInfoFileName);
 
 
                         var t = Type.GetType(typeName);
