@@ -245,11 +245,7 @@ namespace Jallador.Store
 
             lock (m_lock)
             {
-                var wm = WaitMode.Ignore;
-
-                var sm = m_defaultStorageMode;
-
-                var cancelForPendingSave = item.Save(path + Extension(type), Priority.Normal, wm, sm, CancellationToken.None, () =>
+                var cancelForPendingSave = item.Save(path + Extension(type), Priority.Normal, WaitMode.Ignore, m_defaultStorageMode, CancellationToken.None, () =>
                 {
                     lock (m_lock)
                     {
