@@ -133,8 +133,7 @@ namespace Jallador.Store
             {
                 using (var bcWriter = new BinaryWritingCoder(ms))
                 {
-                    PersistentInstance oc = result;
-                    bcWriter.Code(ref oc);
+                    bcWriter.Code(ref result);
                 }
 
                 byte[] retArray = ms.ToArray();
@@ -154,8 +153,7 @@ namespace Jallador.Store
             {
                 using (var bcWriter = new BinaryWritingCoder(ms))
                 {
-                    PersistentInstance oc = result;
-                    bcWriter.Code(ref oc);
+                    bcWriter.Code(ref result);
                 }
 
                 byte[] retArray = ms.ToArray();
