@@ -58,11 +58,11 @@ namespace Jallador.Store
         {
             get
             {
-                return Get<Guid>("PrimaryKey");
+                return Get<Guid>(PersistentProperty.PrimaryKey);
             }
             set
             {
-                this["PrimaryKey"] = value;
+                this[PersistentProperty.PrimaryKey] = value;
                 InstanceName = value.ToString();
             }
         }
@@ -123,14 +123,14 @@ namespace Jallador.Store
 
         public string Descriptor
         {
-            get { return Get<string>("Descriptor"); }
-            set { this["Descriptor"] = value; }
+            get { return Get<string>(Property.Descriptor); }
+            set { this[Property.Descriptor] = value; }
         }
 
         public byte[] Data
         {
-            get { return Get<byte[]>("Data"); }
-            set { this["Data"] = value; }
+            get { return Get<byte[]>(Property.Data); }
+            set { this[Property.Data] = value; }
         }
 
         public static class Property
@@ -148,7 +148,7 @@ namespace Jallador.Store
         public BlobSpec()
             : base()
         {
-            base.Name = "Blob";
+            base.Name = Blob.Identifier;
             base.Fields = new[]
             {
                 new FieldSpec(this) {
