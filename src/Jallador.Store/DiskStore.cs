@@ -245,11 +245,7 @@ namespace Jallador.Store
 
             lock (m_lock)
             {
-                var wm = WaitMode.Ignore;
-
-                var sm = m_defaultStorageMode;
-
-                var cancelForPendingSave = item.Save(path + Extension(type), Priority.Normal, wm, sm, CancellationToken.None, () =>
+                var cancelForPendingSave = item.Save(path + Extension(type), Priority.Normal, WaitMode.Ignore, m_defaultStorageMode, CancellationToken.None, () =>
                 {
                     lock (m_lock)
                     {
@@ -692,8 +688,8 @@ namespace Jallador.Store
                 {
                     if (Path.GetFileName(a) != "_typename.txt")
                     {
-                        var typename = Path.Combine(Path.GetDirectoryName(b), "_typename.txt");
-                        var typeName = File.ReadAllText(typename);
+                        var typeInfoFileName = Path.Combine(Path.GetDirectoryName(b), "_typename.txt");
+                        var typeName = File.ReadAllText(typeInfoFileName);
 
 
                         var t = Type.GetType(typeName);
