@@ -10,8 +10,6 @@ using Jallador.Runtime;
 using Jallador.SceneGraph;
 using Jallador.SceneGraph.UI;
 
-using Steam = Jallador.Runtime.Storage;
-
 namespace Jallador.Rendering
 {
     #region RenderApplication
@@ -423,7 +421,7 @@ namespace Jallador.Rendering
             map["InitSceneGraph"] = m_initSceneGraph;
             map["ControlSceneGraph"] = m_controlSceneGraph;
 
-            Steam.Save(map, fileName);
+            Storage.Save(map, fileName);
         }
 
         public void LoadFromFile(string fileName)
