@@ -239,17 +239,15 @@ namespace Jallador.Rendering
                 m_t;
             private set
             {
-                double num = value;
-                m_dt = num - WorldTime.m_t;
-                WorldTime.m_t = num;
+                m_dt = value - WorldTime.m_t;
+                WorldTime.m_t = value;
                 Time.Val = WorldTime.m_t;
             }
         }
 
         private static void Update()
         {
-            Func<double> func = s_timeProvider;
-            T = (func != null) ? func() : 0.0;
+            T = (s_timeProvider != null) ? s_timeProvider() : 0.0;
         }
     }
 }

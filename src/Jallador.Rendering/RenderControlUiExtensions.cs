@@ -8,8 +8,7 @@ namespace Jallador.Rendering
     {
         public static IRenderTarget GetRenderControl(this EnvironmentMap environmentMap, string formName, string controlName)
         {
-            string ___id = formName + controlName;
-            return environmentMap.Get<IRenderTarget>(___id);
+            return environmentMap.Get<IRenderTarget>(formName + controlName);
         }
     }
 }
