@@ -455,7 +455,7 @@ namespace Jallador.Rendering
                     zoomval = 0.01;
 
                 oc.Width.Val = zoomval;
-                m_lastWidth = 1.0 * zoomval;
+                m_lastWidth = zoomval;
                 return;
             }
 

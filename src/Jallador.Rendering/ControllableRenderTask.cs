@@ -75,7 +75,7 @@ namespace Jallador.Rendering
                     else
                     {
                         orthoCam.Width.Val = width;
-                        m_lastWidth = 1.0 * width;
+                        m_lastWidth = width;
                     }
                 }
 
@@ -118,7 +118,7 @@ namespace Jallador.Rendering
         }
 
         public ControllableRenderTask(IRenderer renderer, IRenderView renderView, EnvironmentMap parent, string sharedInstanceCacheName, bool createDefaultCameraController)
-            : this(renderer, renderView, parent, sharedInstanceCacheName, (CameraController)null)
+            : this(renderer, renderView, parent, sharedInstanceCacheName, null)
         {
             m_createDefaultCameraController = createDefaultCameraController;
         }

@@ -71,8 +71,8 @@ namespace Jallador.Rendering
             }
 
 
-            var roll = (double)(- state.DeltaF.X) * this.Factor;
-            var pitch = (double)(- state.DeltaF.Y) * this.Factor;
+            var roll = -state.DeltaF.X * this.Factor;
+            var pitch = -state.DeltaF.Y * this.Factor;
 
             if (this.LockYRotation)
             {
@@ -93,7 +93,7 @@ namespace Jallador.Rendering
 
             var oldDistance = viewTrafo.Location.Val - m_center;
             var ballSign = Fun.Sign(oldDistance.Dot(-viewTrafo.Forward.Val));
-            var ball = oldDistance.Length * (double)ballSign;
+            var ball = oldDistance.Length * ballSign;
 
             var oldRight = viewTrafo.Right.Val;
             var oldSky = viewTrafo.Up.Val;
