@@ -9,7 +9,7 @@ using Jallador.Math;
 namespace Jallador.Rendering
 {
     /// <summary>
-    /// The easiest way to use Aradvark.Rendering.dll
+    /// The easiest way to use Jallador.dll
     /// Contains all functionality to run a render application possible.
     /// </summary>
     public class SimpleRenderApplication
