@@ -247,7 +247,8 @@ namespace Jallador.Rendering
 
         private static void Update()
         {
-            T = (s_timeProvider != null) ? s_timeProvider() : 0.0;
+            Func<double> func = s_timeProvider;
+            T = (func != null) ? func() : 0.0;
         }
     }
 }
