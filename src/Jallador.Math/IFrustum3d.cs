@@ -1,7 +1,7 @@
 namespace Jallador.Math
 {
     /// <summary>
-    /// A viewing frustum. Only named (001 CameraFrustumHelper implements it); no member is called through it.
+    /// A viewing frustum. Only named (CameraFrustumHelper implements it); no member is called through it.
     /// </summary>
     public interface IFrustum3d
     {
